@@ -18,9 +18,9 @@ namespace PelriTro.Common
         
         
         /// <summary>
-        /// The manager is created only when the ID_Store app setting is exactly "1", using
-        /// Manager(0). For any other value, or a missing setting, manager stays null and pManager
-        /// is ignored.
+        /// The manager, and the item handler with it, are kept only when the ID_Store app setting
+        /// is exactly "1". For any other value, or a missing setting, manager stays null and
+        /// pManager is ignored.
         /// </summary>
         public Romaneio(Manager pManager)
         {
@@ -29,7 +29,8 @@ namespace PelriTro.Common
             switch(System.Configuration.ConfigurationSettings.AppSettings.Get("ID_Store"))
             {
                 case "1" :
-                    this.manager = new PelriTro.Data.Manager(0);
+                    this.manager = pManager;
+                    this.p_ItemPed = new ItemRomaneio(pManager);
                     break;
             }
         }

@@ -180,6 +180,7 @@ namespace PelriTro.Data
 
                 }
 
+                this.AddParameters(command);
                 rc = command.ExecuteNonQuery();
                 return rc;
             }
@@ -198,11 +199,13 @@ namespace PelriTro.Data
             if (sqlTransaction != null)
             {
                 SqlCommand command = new SqlCommand(pQuery, Connection, sqlTransaction);
+                this.AddParameters(command);
                 reader = command.ExecuteReader(CommandBehavior.Default);
             }
             else
             {
                 SqlCommand command = new SqlCommand(pQuery, Connection);
+                this.AddParameters(command);
                 reader = command.ExecuteReader(CommandBehavior.Default);
             }
             return reader;
@@ -284,6 +287,7 @@ namespace PelriTro.Data
         {
 
             sqlTransaction = Connection.BeginTransaction(TransactionName);
+            m_TransactionName = TransactionName;
         }
 
         public void CommitTransaction()

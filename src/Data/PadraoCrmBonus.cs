@@ -16,5 +16,14 @@ namespace PelriTro.Data
 
         [JsonProperty("customerCRM")]
         public CustomerCRM CustomerCRM { get; set; }
+
+        public string Authorization { get; set; }
+        public string Cod_autorizacao { get; set; }
+        public string Customer_CPF { get; set; }
+        public string Customer_Email { get; set; }
+        public string BonusId { get; set; }
+        public string BonusName { get; set; }
+        public string BonusDescription { get; set; }
+        public bool CRMBonusValidated { get; set; }
     }
 }

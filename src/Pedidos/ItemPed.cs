@@ -183,7 +183,7 @@ namespace PelriTro.Pedidos
 
             }
 
-            Item.PrecoItem = this.manager.Context.Format.FormatMoneyTotal(double.Parse(Item.PrecoItem));
+            Item.PrecoItem = this.manager.Format.FormatMoneyTotal(double.Parse(Item.PrecoItem));
 
             double TotParcial;
             if (double.Parse(Item.DescPromoItem) == 0)
@@ -193,10 +193,10 @@ namespace PelriTro.Pedidos
                 TotParcial = (double.Parse(Item.QuantityItem) *
                                 double.Parse(Item.ValorRealItem)) * Item.DescPromoItem.convertToNumberPattern();
 
-            Item.CustomItem = this.manager.Context.Format.FormatQuantityTotal(this.manager.Context.Pedido.GetCusto(
+            Item.CustomItem = this.manager.Format.FormatQuantityTotal(this.manager.Pedido.GetCusto(
                 this.manager.Pedido.CodCli,
                 this.Item.ProdutoItem,
-                this.manager.Context.Format.FormatFilialID(this.manager.Pedido.CodFilial)));
+                this.manager.Format.FormatFilialID(this.manager.Pedido.CodFilial)));
 
             double firstmargin = (TotParcial > 0 && double.Parse(Item.CustomItem) > 0 ?
 
@@ -205,12 +205,12 @@ namespace PelriTro.Pedidos
 
                 0).convertToNumberPattern();
 
-            Item.MargemRealItem = this.manager.Context.Format.FormatQuantityTotal(firstmargin);
+            Item.MargemRealItem = this.manager.Format.FormatQuantityTotal(firstmargin);
 
             if (TotParcial >= 10000)
-                Item.TotalItem = double.Parse(this.manager.Context.Format.FormatPriceGrid(TotParcial)).ToString();
+                Item.TotalItem = double.Parse(this.manager.Format.FormatPriceGrid(TotParcial)).ToString();
             else
-                Item.TotalItem = double.Parse(this.manager.Context.Format.FormatMoneyTotal(TotParcial)).ToString();
+                Item.TotalItem = double.Parse(this.manager.Format.FormatMoneyTotal(TotParcial)).ToString();
 
             if (TotParcial == 0)
                 Item.ValorItemPropostaItem = double.Parse("0").convertToNumberPattern();
@@ -231,7 +231,7 @@ namespace PelriTro.Pedidos
                             case PadraoParamProdutoSemCusto + PadraoParamProdutoSemPreco:
                             case PadraoParamProdutoComCusto + PadraoParamProdutoSemPreco:
 
-                                Item.StatusItem = this.manager.Context.Item.VerifyMarginItem(Item);
+                                Item.StatusItem = this.manager.Item.VerifyMarginItem(Item);
 
                                 break;
 
@@ -240,16 +240,16 @@ namespace PelriTro.Pedidos
                                 if (int.Parse(FieldVenderCli.HTMLDecode(this.manager.Cliente.VenderCli[0].ToString())) == 0)
                                 {
 
-                                    Item.StatusItem = this.manager.Context.Item.VerifyMarginItem(Item);
+                                    Item.StatusItem = this.manager.Item.VerifyMarginItem(Item);
 
                                     if ((Item.StatusItem != PadraoItemPendente) ||
                                          (int.Parse(FieldVenderCli.HTMLDecode(this.manager.Cliente.VenderCli[1].ToString())) == int.Parse(PadraoMargemCliente)))
                                     {
 
-                                        if (this.manager.Context.Item.VerifyValuePriceItem(TotParcial, DescFat, DescZFRC, Item) == false)
+                                        if (this.manager.Item.VerifyValuePriceItem(TotParcial, DescFat, DescZFRC, Item) == false)
                                         {
 
-                                            Item.StatusItem = this.manager.Context.Item.VerifyMarginItem(Item);
+                                            Item.StatusItem = this.manager.Item.VerifyMarginItem(Item);
 
                                         }
                                         else
@@ -257,7 +257,7 @@ namespace PelriTro.Pedidos
 
                                             Item.StatusItem = PadraoItemPendente;
                                             int SindicateBarriers = 0;
-                                            SindicateBarriers = this.manager.Context.PRecoEspecial.GetSindicatedBarriers(this.Item.ClienteItem, this.Item.ProdutoItem, this.Item.PedidoItem);
+                                            SindicateBarriers = this.manager.PRecoEspecial.GetSindicatedBarriers(this.Item.ClienteItem, this.Item.ProdutoItem, this.Item.PedidoItem);
                                             if (SindicateBarriers != (int)StatusCondicoesItem.STATUS_CONDICAO_INVALIDA &&
                                                 SindicateBarriers != (int)StatusCondicoesItem.STATUS_CONDICAO_NAO_CUMPRIDA)
                                                 Item.StatusItem = PadraoItemLiberado;
@@ -318,13 +318,13 @@ namespace PelriTro.Pedidos
             else
                 Item.Naturezaf = "1";
 
-            if (Convert.ToInt32(Item.Produto.Servico) == 1)
+            if (Convert.ToInt32(Item.Servico) == 1)
                 Item.ProdServ = "1";
             else
                 Item.ProdServ = "2";
 
             double TotalSusp = Math.Round(double.Parse(Item.TotalItem), 2);
-            double TotalRecal = Math.Round(double.Parse(Item.TotalItem) - ((double.Parse(Item.TotalItem) * double.Parse("8", this.manager.Context.Location.CultureEnglishInfo)) / 100), 2);
+            double TotalRecal = Math.Round(double.Parse(Item.TotalItem) - ((double.Parse(Item.TotalItem) * double.Parse("8", this.manager.Location.CultureEnglishInfo)) / 100), 2);
 
             Item.ValorSST = (TotalSusp - TotalRecal).ToString();
 
@@ -392,10 +392,10 @@ namespace PelriTro.Pedidos
             cmdUpdateValue.CommandText = PadraoComandoItemExclusao;
             cmdUpdateValue.CommandType = CommandType.StoredProcedure;
 
-            cmdUpdateValue.Parameters.Add(manager.Context.Parameter.AddParameterString("@CODFILIAL", this.manager.Context.Connection.WorkStationID.Substring(0, 2)));
-            cmdUpdateValue.Parameters.Add(manager.Context.Parameter.AddParameterString("@TABELA", PadraoTabelaPedido));
-            cmdUpdateValue.Parameters.Add(manager.Context.Parameter.AddParameterString("@NROPEDIDO", manager.Context.Cookie.GetValue(PadraoNumeroPedido)));
-            cmdUpdateValue.Parameters.Add(manager.Context.Parameter.AddParameterString("@ITEM", pItem.ToString()));
+            cmdUpdateValue.Parameters.Add(manager.Parameter.AddParameterString("@CODFILIAL", this.manager.Connection.WorkStationID.Substring(0, 2)));
+            cmdUpdateValue.Parameters.Add(manager.Parameter.AddParameterString("@TABELA", PadraoTabelaPedido));
+            cmdUpdateValue.Parameters.Add(manager.Parameter.AddParameterString("@NROPEDIDO", manager.Cookie.GetValue(PadraoNumeroPedido)));
+            cmdUpdateValue.Parameters.Add(manager.Parameter.AddParameterString("@ITEM", pItem.ToString()));
 
             cmdUpdateValue.ExecuteNonQuery();
 

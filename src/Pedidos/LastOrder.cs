@@ -67,11 +67,11 @@ namespace PelriTro.Pedidos
         public bool HasOpenPed()
 		{
 
-            if (this.manager.Context.Cookie.GetValue(PadraoNumeroPedido).ToString() == ""
-			    || this.manager.Context.Cookie.GetValue(PadraoNumeroPedido).ToString() == null)
+            if (this.manager.Cookie.GetValue(PadraoNumeroPedido).ToString() == ""
+			    || this.manager.Cookie.GetValue(PadraoNumeroPedido).ToString() == null)
 				return false;
 			
-			this.RecoverPed(this.manager.Context.Cookie.GetValue(PadraoNumeroPedido));
+			this.RecoverPed(this.manager.Cookie.GetValue(PadraoNumeroPedido));
 			return true;
 
         }

@@ -9,11 +9,12 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Data.SqlClient;
 using PelriTro.Common;
+using PelriTro.Data;
 
 namespace PelriTro.Produtos
 {
     [Serializable]
-    public class Item
+    public partial class Item
     {
         private Common.Manager manager;
         private string m_Barra;
@@ -91,9 +92,17 @@ namespace PelriTro.Produtos
             return verificaInatividadeProduto(Produto);
         }
 
+        /// <summary>
+        /// Checks the product's row: a product with no row, or an inactive one, is refused, and an
+        /// inactive one sets Inativo.
+        /// </summary>
         public bool verificaInatividadeProduto(string produto)
         {
-            return true;
+            DataTable dt = manager.GetDataTable(ManagerSql.GetInatividadeProduto, new System.Collections.ArrayList { produto });
+            if (dt.Rows.Count == 0)
+                return false;
+            Inativo = Fatores.StrToDouble(dt.Rows[0][0]) != 0;
+            return !Inativo;
         }
 
         public bool GetProdBipado(string pBarra)

@@ -16,6 +16,11 @@ namespace PelriTro.localhost {
         
         private object[] results;
         
+        internal selecaoPrecoCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+                base(exception, cancelled, userState) {
+            this.results = results;
+        }
+        
         public string Result {
             get {
                 this.RaiseExceptionIfNecessary();
@@ -31,6 +36,11 @@ namespace PelriTro.localhost {
     public partial class selecaoProdutosCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
         
         private object[] results;
+        
+        internal selecaoProdutosCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+                base(exception, cancelled, userState) {
+            this.results = results;
+        }
         
         public System.Data.DataTable Result {
             get {

@@ -1,0 +1,7 @@
+namespace PelriTro.Pedidos
+{
+    public partial class LastOrder
+    {
+        private const string PadraoNumeroPedido = ItemPed.PadraoNumeroPedido;
+    }
+}

@@ -6,6 +6,7 @@ using PelriTro.Common;
 using PelriTro.Data;
 using PelriTro.CRMBonus;
 
+using System.Configuration;
 using System.IO;
 using System.Net;
 using Newtonsoft.Json.Linq;
@@ -84,16 +85,16 @@ namespace PelriTro.CRMBonus
             string contrato = this.manager.Session["Contrato"].ToString();
             string url = null;
 
-            // Server version "1.0" selects the www-prefixed host. Any other value selects the
-            // other host, including the empty string GetColumn returns on failure.
+            // Server version "1.0" selects the CRMHostV10 setting's host. Any other value selects
+            // CRMHost's, including the empty string GetColumn returns on failure.
             if (((TableControl)manager.Session["dadosDefault"]).GetColumn("L18_VERSAO_SERVIDOR") == "1.0")
             {
-                url = "https://www.boostsys.com.br/api/boostCRM/crm.php/crm/token/" + token + "/ref/" + contrato;
+                url = ConfigurationManager.AppSettings["CRMHostV10"] + "/api/boostCRM/crm.php/crm/token/" + token + "/ref/" + contrato;
 
             }
             else
             {
-                url = "https://boostsys.com.br/api/boostCRM/crm.php/crm/token/" + token + "/ref/" + contrato;
+                url = ConfigurationManager.AppSettings["CRMHost"] + "/api/boostCRM/crm.php/crm/token/" + token + "/ref/" + contrato;
             }
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = "GET";
@@ -119,8 +120,8 @@ namespace PelriTro.CRMBonus
         /// <returns></returns>
         public CustomerCRM GetPinCutomerCRM(CustomerCRM customerCRM,Pedido pedido, Manager manager)
         {
-            // Posts to a service on the local machine.
-            string url = "http://127.0.0.1:7405/V_WSG_baseAison.asmx/ConsultaCPFTelefoneCadBoostCRM"; 
+            // Posts to the store's local integration service (LocalServiceHost setting).
+            string url = ConfigurationManager.AppSettings["LocalServiceHost"] + "/V_WSG_baseAison.asmx/ConsultaCPFTelefoneCadBoostCRM";
             DocTransClass doc = new DocTransClass();
             Pedido pedidoMonta = new Pedido(manager);
             // The document is built from the current order, replacing the empty instance created
@@ -172,7 +173,7 @@ namespace PelriTro.CRMBonus
                 customerCRM.IsIdenticationCRM = false;//default false caso volte clientes com cadastro
                 if (tokenValidation != null)
                 {
-                    CustomerCRM.Authentication(request, customerCRM);
+                    CustomerCRM.Authentication(tokenValidation, response.Headers.Get("Authorization"), customerCRM);
                     // Identified only when the PIN is "0" and the message matches this exact text.
                     // CRMValidaPIN is set only for the statuses valida_pin and erro_processamento.
                     if (customerCRM.CRMValidaPIN.PIN == "0" && customerCRM.CRMValidaPIN.Mensagem == "Operação concluída!")
@@ -191,7 +192,7 @@ namespace PelriTro.CRMBonus
         /// </summary>
         public static PelriTro.Data.PadraoCRMBonus ConsultaCRMBonus(PelriTro.Data.PadraoCRMBonus padraoCRMBonus ,Pedido pedido, Manager manager)
         {
-            string url = "http://127.0.0.1:7405/V_WSG_baseAison.asmx/AssociacaoCRMBoostPost";
+            string url = ConfigurationManager.AppSettings["LocalServiceHost"] + "/V_WSG_baseAison.asmx/AssociacaoCRMBoostPost";
             DocTransClass doc = new DocTransClass();
             Pedido pedidoMonta = new Pedido(manager);
             doc = pedidoMonta.GetDocTransClassReadOnly(pMontaDoc: true);
@@ -235,9 +236,9 @@ namespace PelriTro.CRMBonus
 
                 if (tokenValidation != null)
                 {
-                    // The detail request always goes to the host without the www prefix, whatever
-                    // the server version. The token and authorization code travel in the path.
-                    url = "https://boostsys.com.br/api/boostCRM/crm.php/crm/token/" + padraoCRMBonus.Authorization + "/autorizacao/"+padraoCRMBonus.Cod_autorizacao;
+                    // The detail request always goes to the CRMHost setting's host, whatever the
+                    // server version. The token and authorization code travel in the path.
+                    url = ConfigurationManager.AppSettings["CRMHost"] + "/api/boostCRM/crm.php/crm/token/" + padraoCRMBonus.Authorization + "/autorizacao/"+padraoCRMBonus.Cod_autorizacao;
 
                     request = (HttpWebRequest)WebRequest.Create(url);
                     request.Method = "GET";
@@ -247,15 +248,13 @@ namespace PelriTro.CRMBonus
                     using (Stream detailStream = response.GetResponseStream())
                     {
                         reader = new StreamReader(detailStream, Encoding.GetEncoding("UTF-8"));
-                        // The result is discarded, because the details are read below from the
-                        // session entry "result", not from this object.
-                        CustomerCRM.Authentication(request, new CustomerCRM());
+                        string result = reader.ReadToEnd();
 
                         try
                         {
-                            // The session entry "result" must hold the authorization JSON. If it
-                            // is missing or malformed, control goes to the catch below.
-                            Root root = JsonConvert.DeserializeObject<Root>(manager.Session["result"].ToString());
+                            // The reply must hold the authorization JSON. If it is malformed,
+                            // control goes to the catch below.
+                            Root root = JsonConvert.DeserializeObject<Root>(result);
                             
                             if (root.status == "detalhe_autorizacao")
                             {
@@ -316,11 +315,6 @@ namespace PelriTro.CRMBonus
             HttpWebResponse response = (HttpWebResponse)request.GetResponse();
             string authorization = response.Headers.Get("Authorization");
 
-            if (authorization != null)
-            {
-                customerCRM.Authotization = authorization;
-            }
-
             using (Stream stream = response.GetResponseStream())
             {
                 StreamReader reader = new StreamReader(stream, Encoding.GetEncoding("UTF-8"));
@@ -328,86 +322,99 @@ namespace PelriTro.CRMBonus
                 reader.Close();
                 stream.Close();
 
-                Root root = JsonConvert.DeserializeObject<Root>(completo);
+                Authentication(completo, authorization, customerCRM);
+            }
+        }
 
-                // True only for status inicio. Every other status, including unknown ones, sets it
-                // false.
-                if (root.status == "inicio")
-                {
-                    customerCRM.IsIdenticationCRM = true;
-                }
-                else
-                {
-                    customerCRM.IsIdenticationCRM = false;
-                }
+        /// <summary>
+        /// Parses a reply already read, with its Authorization header, as described above.
+        /// </summary>
+        private static void Authentication(string completo, string authorization, CustomerCRM customerCRM)
+        {
+            if (authorization != null)
+            {
+                customerCRM.Authotization = authorization;
+            }
 
-                // Unknown statuses leave all CRM* properties untouched. Several statuses share one
-                // slot: erro shares CRMInicio with inicio, erro_processamento shares CRMValidaPIN
-                // with valida_pin, and erro_pin shares CRMPINResgate with resgate_pin.
-                switch (root.status)
-                {
-                    case "inicio":
-                        CRMInicio inicio = JsonConvert.DeserializeObject<CRMInicio>(completo);
-                        customerCRM.CRMInicio = inicio;
-                        customerCRM.CRMInicio.Authotization = authorization;
-                        break;
-                    case "valida_pin":
-                        CRMValidaPIN validaPIN = JsonConvert.DeserializeObject<CRMValidaPIN>(completo);
-                        customerCRM.CRMValidaPIN = validaPIN;
-                        customerCRM.CRMValidaPIN.Authotization = authorization;
-                        break;
-                    case "erro":
-                        CRMInicio erro = JsonConvert.DeserializeObject<CRMInicio>(completo);
-                        customerCRM.CRMInicio = erro;
-                        customerCRM.CRMInicio.Authotization = authorization;
-                        break;
-                    case "erro_processamento":
-                        CRMValidaPIN erroValidaPIN = JsonConvert.DeserializeObject<CRMValidaPIN>(completo);
-                        customerCRM.CRMValidaPIN = erroValidaPIN;
-                        customerCRM.CRMValidaPIN.Authotization = authorization;
-                        break;
-                    case "pin":
-                        CRMBonus bonus = JsonConvert.DeserializeObject<CRMBonus>(completo);
-                        customerCRM.CRMBonus = bonus;
-                        customerCRM.CRMBonus.Authotization = authorization;
-                        break;
-                    case "campanhas_disponiveis":
-                        CRMCampanhaDisponivel campanhaDisponivel = JsonConvert.DeserializeObject<CRMCampanhaDisponivel>(completo);
-                        customerCRM.CRMCampanhaDisponivel = campanhaDisponivel;
-                        customerCRM.CRMCampanhaDisponivel.Authotization = authorization;
-                        break;
-                    case "erro_pin":
-                        CRMPINResgate erroPin = JsonConvert.DeserializeObject<CRMPINResgate>(completo);
-                        customerCRM.CRMPINResgate = erroPin;
-                        customerCRM.CRMPINResgate.Authotization = authorization;
-                        break;
-                    case "resgate_pin":
-                        CRMPINResgate pinResgate = JsonConvert.DeserializeObject<CRMPINResgate>(completo);
-                        customerCRM.CRMPINResgate = pinResgate;
-                        customerCRM.CRMPINResgate.Authotization = authorization;
-                        break;
-                    case "finaliza_compra":
-                        CRMFinalizaCompra finalizaCompra = JsonConvert.DeserializeObject<CRMFinalizaCompra>(completo);
-                        customerCRM.CRMFinalizaCompra = finalizaCompra;
-                        customerCRM.CRMFinalizaCompra.Authotization = authorization;
-                        break;
-                    case "cancelar":
-                        CRMCancelaBonus cancelaBonus = JsonConvert.DeserializeObject<CRMCancelaBonus>(completo);
-                        customerCRM.CRMCancelaBonus = cancelaBonus;
-                        customerCRM.CRMCancelaBonus.Authotization = authorization;
-                        break;
-                    case "valor_total":
-                        CRMVendasTotais vendas = JsonConvert.DeserializeObject<CRMVendasTotais>(completo);
-                        customerCRM.CRMVendasTotais = vendas;
-                        customerCRM.CRMVendasTotais.Authotization = authorization;
-                        break;
+            Root root = JsonConvert.DeserializeObject<Root>(completo);
 
-                    case "reenviar_pin":
-                        CRMReenviaPIN reenvia = JsonConvert.DeserializeObject<CRMReenviaPIN>(completo);
-                        customerCRM.CRMReenviaPIN = reenvia;
-                        customerCRM.CRMReenviaPIN.Authotization = authorization;
-                        break;
-                }
+            // True only for status inicio. Every other status, including unknown ones, sets it
+            // false.
+            if (root.status == "inicio")
+            {
+                customerCRM.IsIdenticationCRM = true;
+            }
+            else
+            {
+                customerCRM.IsIdenticationCRM = false;
+            }
+
+            // Unknown statuses leave all CRM* properties untouched. Several statuses share one
+            // slot: erro shares CRMInicio with inicio, erro_processamento shares CRMValidaPIN
+            // with valida_pin, and erro_pin shares CRMPINResgate with resgate_pin.
+            switch (root.status)
+            {
+                case "inicio":
+                    CRMInicio inicio = JsonConvert.DeserializeObject<CRMInicio>(completo);
+                    customerCRM.CRMInicio = inicio;
+                    customerCRM.CRMInicio.Authotization = authorization;
+                    break;
+                case "valida_pin":
+                    CRMValidaPIN validaPIN = JsonConvert.DeserializeObject<CRMValidaPIN>(completo);
+                    customerCRM.CRMValidaPIN = validaPIN;
+                    customerCRM.CRMValidaPIN.Authotization = authorization;
+                    break;
+                case "erro":
+                    CRMInicio erro = JsonConvert.DeserializeObject<CRMInicio>(completo);
+                    customerCRM.CRMInicio = erro;
+                    customerCRM.CRMInicio.Authotization = authorization;
+                    break;
+                case "erro_processamento":
+                    CRMValidaPIN erroValidaPIN = JsonConvert.DeserializeObject<CRMValidaPIN>(completo);
+                    customerCRM.CRMValidaPIN = erroValidaPIN;
+                    customerCRM.CRMValidaPIN.Authotization = authorization;
+                    break;
+                case "pin":
+                    CRMBonus bonus = JsonConvert.DeserializeObject<CRMBonus>(completo);
+                    customerCRM.CRMBonus = bonus;
+                    customerCRM.CRMBonus.Authotization = authorization;
+                    break;
+                case "campanhas_disponiveis":
+                    CRMCampanhaDisponivel campanhaDisponivel = JsonConvert.DeserializeObject<CRMCampanhaDisponivel>(completo);
+                    customerCRM.CRMCampanhaDisponivel = campanhaDisponivel;
+                    customerCRM.CRMCampanhaDisponivel.Authotization = authorization;
+                    break;
+                case "erro_pin":
+                    CRMPINResgate erroPin = JsonConvert.DeserializeObject<CRMPINResgate>(completo);
+                    customerCRM.CRMPINResgate = erroPin;
+                    customerCRM.CRMPINResgate.Authotization = authorization;
+                    break;
+                case "resgate_pin":
+                    CRMPINResgate pinResgate = JsonConvert.DeserializeObject<CRMPINResgate>(completo);
+                    customerCRM.CRMPINResgate = pinResgate;
+                    customerCRM.CRMPINResgate.Authotization = authorization;
+                    break;
+                case "finaliza_compra":
+                    CRMFinalizaCompra finalizaCompra = JsonConvert.DeserializeObject<CRMFinalizaCompra>(completo);
+                    customerCRM.CRMFinalizaCompra = finalizaCompra;
+                    customerCRM.CRMFinalizaCompra.Authotization = authorization;
+                    break;
+                case "cancelar":
+                    CRMCancelaBonus cancelaBonus = JsonConvert.DeserializeObject<CRMCancelaBonus>(completo);
+                    customerCRM.CRMCancelaBonus = cancelaBonus;
+                    customerCRM.CRMCancelaBonus.Authotization = authorization;
+                    break;
+                case "valor_total":
+                    CRMVendasTotais vendas = JsonConvert.DeserializeObject<CRMVendasTotais>(completo);
+                    customerCRM.CRMVendasTotais = vendas;
+                    customerCRM.CRMVendasTotais.Authotization = authorization;
+                    break;
+
+                case "reenviar_pin":
+                    CRMReenviaPIN reenvia = JsonConvert.DeserializeObject<CRMReenviaPIN>(completo);
+                    customerCRM.CRMReenviaPIN = reenvia;
+                    customerCRM.CRMReenviaPIN.Authotization = authorization;
+                    break;
             }
         }
 
@@ -422,12 +429,12 @@ namespace PelriTro.CRMBonus
             if (((TableControl)manager.Session["dadosDefault"]).GetColumn("L18_VERSAO_SERVIDOR") == "1.0")
             {
 
-                url = "https://www.boostsys.com.br/api/boostCRM/crm.php/crm/token/0/ref/" + manager.Session["Contrato"].ToString();
+                url = ConfigurationManager.AppSettings["CRMHostV10"] + "/api/boostCRM/crm.php/crm/token/0/ref/" + manager.Session["Contrato"].ToString();
 
             }
             else
             {
-                url = "https://boostsys.com.br/api/boostCRM/crm.php/crm/token/0/ref/" + manager.Session["Contrato"].ToString();
+                url = ConfigurationManager.AppSettings["CRMHost"] + "/api/boostCRM/crm.php/crm/token/0/ref/" + manager.Session["Contrato"].ToString();
             }
 
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
@@ -448,7 +455,7 @@ namespace PelriTro.CRMBonus
 
         private static string GetContrato(Manager manager)
         {
-            return null;
+            return manager.Session["Contrato"].ToString();
         }
 
     }

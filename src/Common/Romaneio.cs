@@ -1,5 +1,7 @@
 namespace PelriTro.Common
 {
+    using System;
+    using System.Collections;
     using System.Data;
     using PelriTro.Data;
     using PelriTro.Produtos;
@@ -39,13 +41,19 @@ namespace PelriTro.Common
 
         public string GetNextPed()
         {
-            return null;
+            return manager.GetDataTable(ManagerSql.GetNextRomaneio).Rows[0][0].ToString();
         }
 
 
 
         public bool AbrirRomaneio(string filialOrigem, string filialDestino, string responsavel)
         {
+            string numero = GetNextPed();
+            if (manager.RunNonQuery(ManagerSql.InsertRomaneio, new ArrayList { numero, filialOrigem, filialDestino, responsavel, DateTime.Now }) != 1)
+                return false;
+            m_RomaneioNumber = numero;
+            m_FilialOrigem = filialOrigem;
+            m_FilialDestino = filialDestino;
             return true;
         }
 
@@ -53,13 +61,17 @@ namespace PelriTro.Common
 
         public bool CancelaRomaneio()
         {
-            return true;
+            return CancelaRomaneio(m_RomaneioNumber);
         }
 
 
 
         public bool CancelaRomaneio(string pRomaneioNumber)
         {
+            if (manager.RunNonQuery(ManagerSql.UpdateStatusRomaneio, new ArrayList { pRomaneioNumber, "A", "C" }) <= 0)
+                return false;
+            if (pRomaneioNumber == m_RomaneioNumber)
+                CleanRomaneio();
             return true;
         }
 
@@ -67,6 +79,9 @@ namespace PelriTro.Common
 
         public bool CloseRomaneio()
         {
+            if (manager.RunNonQuery(ManagerSql.UpdateStatusRomaneio, new ArrayList { m_RomaneioNumber, "A", "F" }) <= 0)
+                return false;
+            CleanRomaneio();
             return true;
         }
 
@@ -74,39 +89,56 @@ namespace PelriTro.Common
 
         private void CleanRomaneio()
         {
+            m_RomaneioNumber = null;
+            m_FilialOrigem = null;
+            m_FilialDestino = null;
         }
 
 
 
         public bool InsertItem(Item pItem, int qtde)
         {
-            return true;
+            p_ItemPed.Item = pItem;
+            return p_ItemPed.InsertItem(qtde);
         }
 
         
         
         public bool InsertItemEntrada(Item pItem, int qtde)
         {
-            return true;
+            p_ItemPed.Item = pItem;
+            return p_ItemPed.InsertItemEntrada(qtde);
         }
 
         
         
         public void RemoveItem(Item pItem)
         {
+            p_ItemPed.Item = pItem;
+            p_ItemPed.RemoveItem();
         }
 
 
 
         public void CancelItem(string pItem)
         {
+            p_ItemPed.Item = GetProd(pItem);
+            p_ItemPed.CancelItem(int.Parse(pItem));
         }
 
 
 
         private Item GetProd(string orderItem)
         {
-            return null;
+            DataTable dt = manager.GetDataTable(ManagerSql.GetItemRomaneio, new ArrayList { m_RomaneioNumber, orderItem });
+            if (dt.Rows.Count == 0)
+                return null;
+            Item item = new Item(manager);
+            item.Produto = dt.Rows[0]["produto"].ToString();
+            item.CorProduto = dt.Rows[0]["cor"].ToString();
+            item.TamProduto = dt.Rows[0]["tam"].ToString();
+            item.PrecoProduto = Fatores.StrToDouble(dt.Rows[0]["preco"]);
+            return item;
         }
 
         /// <summary>
@@ -163,12 +195,13 @@ namespace PelriTro.Common
 
         public TableControl HasOpenPed()
         {
-            return null;
+            return new TableControl(manager.GetDataTable(ManagerSql.GetRomaneiosAbertos,
+                new ArrayList { manager.Connection.WorkStationID.Substring(0, 2) }));
         }
 
         public TableControl HasRomaneioToTransfer()
         {
-            return null;
+            return HasRomaneioToTransfer(m_RomaneioNumber);
         }
 
 /// <summary>
@@ -176,20 +209,22 @@ namespace PelriTro.Common
 /// </summary>
 public TableControl HasRomaneioToTransfer(string romaneioNumber)
         {
-            return null;
+            return new TableControl(manager.GetDataTable(ManagerSql.GetRomaneiosFechados, new ArrayList { romaneioNumber }));
         }
 
         public void UpdateStatus()
         {
+            manager.RunNonQuery(ManagerSql.UpdateStatusRomaneio, new ArrayList { m_RomaneioNumber, "F", "T" });
         }
 
         public void ExecuteTransfer(string Query)
         {
+            manager.SqlExecute(Query);
         }
 
         public void ClearLog(string Query)
         {
-
+            manager.SqlExecute(Query);
         }
 
     }

@@ -39,12 +39,14 @@ namespace PelriTro.Pedidos
         }
 
         /// <summary>
-        /// True when the line, after the client's discounts, is sold below the table price.
+        /// True when the line, after the client's discounts, is sold below the table price less the
+        /// item's promotion.
         /// </summary>
         public bool VerifyValuePriceItem(double pTotParcial, double pDescFat, double pDescZFRC, Item pItem)
         {
             double valorLiquido = pTotParcial * (1 - (pDescFat + pDescZFRC) / 100);
-            return valorLiquido < double.Parse(pItem.PrecoTabelItem) * double.Parse(pItem.QuantityItem);
+            double fatorPromocao = pItem.DescPrecoItem == 0 ? 1 : pItem.DescPrecoItem;
+            return valorLiquido < double.Parse(pItem.PrecoTabelItem) * double.Parse(pItem.QuantityItem) * fatorPromocao;
         }
 
         #endregion

@@ -35,6 +35,8 @@ namespace PelriTro.Common
         Cookie m_Cookie;
         string m_Resultado = "";
         string m_MensagemErro = "";
+        string m_PRange = "1";
+        double m_ValPerCurrency;
 
         #region Session, user and services
 
@@ -114,10 +116,12 @@ namespace PelriTro.Common
             set { m_MensagemErro = value; }
         }
 
+        /// <summary>
+        /// Drops what the last query left behind: values no command has taken yet.
+        /// </summary>
         public void clearResults()
         {
-            m_Resultado = "";
-            m_MensagemErro = "";
+            m_DataConnection.ClearParameters();
         }
 
         #endregion
@@ -144,14 +148,22 @@ namespace PelriTro.Common
             get { return Terminal.GetSQLParam("TABELA_PRECO_CUSTO"); }
         }
 
+        /// <summary>
+        /// The currency's discount in percent, for colour-priced products; set by the page.
+        /// </summary>
         public double valPerCurrency
         {
-            get { return Fatores.StrToDouble(Terminal.GetSQLParam("DESCONTO_MOEDA")); }
+            get { return m_ValPerCurrency; }
+            set { m_ValPerCurrency = value; }
         }
 
+        /// <summary>
+        /// Which of the payment condition's three discounts applies (1 to 3); set by the page.
+        /// </summary>
         public string pRange
         {
-            get { return Terminal.GetSQLParam("FAIXA_DESCONTO"); }
+            get { return m_PRange; }
+            set { m_PRange = value; }
         }
 
         public string paymentId28

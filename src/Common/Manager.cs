@@ -101,6 +101,8 @@ namespace PelriTro.Common
             m_User = null;
             ClearClient();
             clearResults();
+            resultado = "";
+            mensagemErro = "";
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -123,6 +123,9 @@ namespace PelriTro.Common
             m_Type = operacao[0];
             m_TipoOperaPed = operacao[1];
             m_IdSaler = pOrder.SalerId;
+            DataTable dt = manager.GetDataTable(ManagerSql.GetPedido, new ArrayList { CodFilial, m_PedNumber });
+            if (dt.Rows.Count > 0 && dt.Rows[0]["ZB1_STATUS"].ToString() == "F")
+                PositivaEstoque(m_PedNumber);
             manager.RunNonQuery(ManagerSql.UpdateStatusPedido, new ArrayList { CodFilial, m_PedNumber, "A" });
             m_OrdemItens = (int.Parse(p_ItemPed.GetNextItem()) - 1).ToString();
             manager.Cookie.SetValue(ItemPed.PadraoNumeroPedido, m_PedNumber);
@@ -193,7 +196,7 @@ namespace PelriTro.Common
         {
             if (!OpenedPed)
                 return false;
-            manager.clearResults();
+            manager.resultado = "";
             validPedidoEstoque(m_PedNumber, true, true);
             if (manager.resultado == "ERR")
                 return false;

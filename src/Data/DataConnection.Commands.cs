@@ -54,6 +54,11 @@ namespace PelriTro.Data
             m_Parameters.Clear();
         }
 
+        public void ClearParameters()
+        {
+            m_Parameters.Clear();
+        }
+
         #endregion
 
         public string TransactionName

@@ -65,8 +65,8 @@ namespace PelriTro.Data
 
         public static readonly ManagerSql GetNextPedido = new ManagerSql("SELECT COALESCE(MAX(CAST(ZB1_NUM AS INT)), 0) + 1 FROM ZB1 WHERE ZB1_FILIAL = @p0");
         public static readonly ManagerSql InsertPedido = new ManagerSql("INSERT INTO ZB1 (ZB1_FILIAL, ZB1_NUM, ZB1_DATA, ZB1_CLIENTE, ZB1_LOJA, ZB1_CLIDSC, ZB1_CODVEN, ZB1_VENDA," +
-            " ZB1_PED, ZB1_TIPO, ZB1_BOLETA, ZB1_IMPRESSO, ZB1_CONDPAG, ZB1_STATUS, ZB1_QTDE, ZB1_VALOR, ZB1_QTDTROCA, ZB1_VALTROCA, ZB1_DESCONTO)" +
-            " VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, (SELECT nome FROM VENDEDOR WHERE codigo = @p6), @p7, @p8, @p9, @p10, @p11, 'A', 0, 0, 0, 0, 0)");
+            " ZB1_PED, ZB1_TIPO, ZB1_BOLETA, ZB1_IMPRESSO, ZB1_CONDPAG, ZB1_ENTREGA, ZB1_STATUS, ZB1_QTDE, ZB1_VALOR, ZB1_QTDTROCA, ZB1_VALTROCA, ZB1_DESCONTO)" +
+            " VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, (SELECT nome FROM VENDEDOR WHERE codigo = @p6), @p7, @p8, @p9, @p10, @p11, @p2, 'A', 0, 0, 0, 0, 0)");
         public static readonly ManagerSql GetPedido = new ManagerSql("SELECT * FROM ZB1 WHERE ZB1_FILIAL = @p0 AND ZB1_NUM = @p1");
         public static readonly ManagerSql GetDataPedido = new ManagerSql("SELECT ZB1_DATA FROM ZB1 WHERE ZB1_NUM = @p0");
         public static readonly ManagerSql GetUltimoVendedor = new ManagerSql("SELECT ZB1_CODVEN FROM ZB1 WHERE ZB1_FILIAL = @p0 ORDER BY CAST(ZB1_NUM AS INT) DESC");

@@ -24,7 +24,7 @@ namespace PelriTro.ClientScripts
                 " for (var i = numero.length - 1; i >= 0; i--) { soma += parseInt(numero.charAt(i), 10) * peso; peso = peso == limite ? 2 : peso + 1; }" +
                 " var resto = soma % 11; return resto < 2 ? 0 : 11 - resto; }" +
                 "function validCnpjCpf(campo) { var numero = campo.value.replace(/\\D/g, '');" +
-                " if (numero.length != 11 && numero.length != 14 || /^(\\d)\\1+$/.test(numero)) return false;" +
+                " if (numero.length != 11 && numero.length != 14) return false;" +
                 " var limite = numero.length == 11 ? 11 : 9, base = numero.substring(0, numero.length - 2);" +
                 " base += digitoMod11(base, limite); base += digitoMod11(base, limite);" +
                 " return base == numero; }");

@@ -51,7 +51,7 @@ namespace PelriTro.Data
         private void AddParameters(SqlCommand pCommand)
         {
             pCommand.Parameters.AddRange(m_Parameters.ToArray());
-            m_Parameters.Clear();
+            ClearParameters();
         }
 
         public void ClearParameters()

@@ -178,17 +178,21 @@ namespace PelriTro.Common
 
         public object pOrderPeriod
         {
-            get { return GetPedidoColumn("ZB1_PRAZO"); }
+            get { return PedidoAtual()?["ZB1_PRAZO"]; }
         }
 
         public object pSugestDelivery
         {
-            get { return GetPedidoColumn("ZB1_ENTREGA"); }
+            get { return PedidoAtual()?["ZB1_ENTREGA"]; }
         }
 
         public double pValorPedido
         {
-            get { return Fatores.StrToDouble(GetPedidoColumn("ZB1_VALOR")) - Fatores.StrToDouble(GetPedidoColumn("ZB1_DESCONTO")); }
+            get
+            {
+                DataRow pedido = PedidoAtual();
+                return pedido == null ? 0 : Fatores.StrToDouble(pedido["ZB1_VALOR"]) - Fatores.StrToDouble(pedido["ZB1_DESCONTO"]);
+            }
         }
 
         public string refPedido
@@ -196,10 +200,10 @@ namespace PelriTro.Common
             get { return Pedido.PedNumber; }
         }
 
-        private object GetPedidoColumn(string pColumn)
+        private DataRow PedidoAtual()
         {
             DataTable dt = GetDataTable(ManagerSql.GetPedido, new ArrayList { Pedido.CodFilial, Pedido.PedNumber });
-            return dt.Rows.Count > 0 ? dt.Rows[0][pColumn] : null;
+            return dt.Rows.Count > 0 ? dt.Rows[0] : null;
         }
 
         /// <summary>

@@ -149,7 +149,6 @@ namespace PelriTro.Common
             if (!OpenedPed)
                 return false;
             bool cancelado = manager.RunNonQuery(ManagerSql.CancelaPedido, new ArrayList { CodFilial, m_PedNumber, null }) > 0;
-            manager.Cookie.SetValue(ItemPed.PadraoNumeroPedido, "");
             CleanOrder();
             return cancelado;
         }
@@ -170,7 +169,6 @@ namespace PelriTro.Common
                 PositivaEstoque(pPedNumber);
             if (pPedNumber == m_PedNumber)
             {
-                manager.Cookie.SetValue(ItemPed.PadraoNumeroPedido, "");
                 CleanOrder();
             }
             return true;
@@ -204,7 +202,6 @@ namespace PelriTro.Common
             UpdateTotOrder(zak);
             manager.RunNonQuery(ManagerSql.UpdateStatusPedido, new ArrayList { CodFilial, m_PedNumber, "F" });
             manager.RunNonQuery(ManagerSql.MovimentaEstoque, new ArrayList { CodFilial, m_PedNumber, -1 });
-            manager.Cookie.SetValue(ItemPed.PadraoNumeroPedido, "");
             CleanOrder();
             return true;
 
@@ -292,6 +289,7 @@ namespace PelriTro.Common
             m_PedNumber = "";
             m_OrdemItens = "0";
             m_CodCli = "";
+            manager.Cookie.SetValue(ItemPed.PadraoNumeroPedido, "");
             m_Boleta = null;
             m_Impresso = false;
         }
@@ -448,7 +446,6 @@ namespace PelriTro.Common
             UpdateTotOrder();
             string numero = GetNextSequencialPreVenda();
             manager.RunNonQuery(ManagerSql.InsertPreVenda, new ArrayList { CodFilial, m_PedNumber, numero });
-            manager.Cookie.SetValue(ItemPed.PadraoNumeroPedido, "");
             CleanOrder();
             return numero;
         }

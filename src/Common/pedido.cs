@@ -126,9 +126,16 @@ namespace PelriTro.Common
             DataTable dt = manager.GetDataTable(ManagerSql.GetPedido, new ArrayList { CodFilial, m_PedNumber });
             if (dt.Rows.Count > 0 && dt.Rows[0]["ZB1_STATUS"].ToString() == "F")
                 PositivaEstoque(m_PedNumber);
+            if (dt.Rows.Count > 0 && manager.Cliente.GetColumn("A1_COD") == "")
+                manager.Cliente = new Cliente(manager.GetDataTable(ManagerSql.GetClienteLoja, new ArrayList { dt.Rows[0]["ZB1_CLIENTE"], dt.Rows[0]["ZB1_LOJA"] }));
             manager.RunNonQuery(ManagerSql.UpdateStatusPedido, new ArrayList { CodFilial, m_PedNumber, "A" });
-            m_OrdemItens = (int.Parse(p_ItemPed.GetNextItem()) - 1).ToString();
+            m_OrdemItens = UltimoItem();
             manager.Cookie.SetValue(ItemPed.PadraoNumeroPedido, m_PedNumber);
+        }
+
+        private string UltimoItem()
+        {
+            return (int.Parse(p_ItemPed.GetNextItem()) - 1).ToString();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -298,6 +305,7 @@ namespace PelriTro.Common
         public bool InsertItem(Item pItem, bool pTroca)
         {
             p_ItemPed.Item = pItem;
+            m_OrdemItens = UltimoItem();
             if (!pTroca && !validEstoque(double.Parse(pItem.QuantityItem), false))
                 return false;
             return p_ItemPed.InsertItem(pTroca);
@@ -306,6 +314,7 @@ namespace PelriTro.Common
         public bool InsertItem(Item pItem, bool pTroca, bool Brinde)
         {
             p_ItemPed.Item = pItem;
+            m_OrdemItens = UltimoItem();
             if (!pTroca && !validEstoque(double.Parse(pItem.QuantityItem), false))
                 return false;
             return p_ItemPed.InsertItem(pTroca, Brinde);
@@ -398,6 +407,7 @@ namespace PelriTro.Common
         public bool InsertItemVila(Item pItem, bool pTroca)
         {
             p_ItemPed.Item = pItem;
+            m_OrdemItens = UltimoItem();
             if (!pTroca && !validEstoqueVila((int)double.Parse(pItem.QuantityItem), false))
                 return false;
             return p_ItemPed.InsertItem(pTroca);
@@ -478,6 +488,7 @@ namespace PelriTro.Common
         public bool InsertItemGerenteValidado(Item pItem, bool gerenteValidado, bool pTroca)
         {
             p_ItemPed.Item = pItem;
+            m_OrdemItens = UltimoItem();
             return p_ItemPed.InsertItemGerenteValidado(gerenteValidado, pTroca);
         }
 

@@ -29,7 +29,7 @@ namespace PelriTro.Data
 
         public string QueryUpdateItem(string pCodFilial, string pPedNumber, int pItem, double pQtde, double pPrice, double pDiscount)
         {
-            return m_Connection.Command("UPDATE SK7 SET K7_QUANT = @p3, K7_PRCVEN = @p4, K7_DESCPRO = @p5, K7_VALOR = @p3 * @p4 - @p5" +
+            return m_Connection.Command("UPDATE SK7 SET K7_QUANT = @p3, K7_PRCVEN = @p4, K7_VALOR = @p3 * @p4 * CASE WHEN K7_DESCPRO > 0 THEN K7_DESCPRO ELSE 1 END - @p5" +
                 " WHERE K7_FILIAL = @p0 AND K7_NUM = @p1 AND CAST(K7_ITEM AS INT) = @p2",
                 pCodFilial, pPedNumber, pItem, pQtde, pPrice, pDiscount);
         }

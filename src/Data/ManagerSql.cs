@@ -55,6 +55,7 @@ namespace PelriTro.Data
 
         public static readonly ManagerSql GetConsumidor = new ManagerSql("SELECT * FROM SA1 WHERE A1_COD = (SELECT val_param FROM ADMPARAM WHERE cod_param = 'CLIENTE_PADRAO')");
         public static readonly ManagerSql GetCliente = new ManagerSql("SELECT * FROM SA1 WHERE A1_COD = @p0");
+        public static readonly ManagerSql GetClienteLoja = new ManagerSql("SELECT * FROM SA1 WHERE A1_COD = @p0 AND A1_LOJA = @p1");
         public static readonly ManagerSql GetInatividadeProduto = new ManagerSql("SELECT p504_inativo FROM p504_produtoMedida WHERE p504_codigo = @p0");
         public static readonly ManagerSql GetPromocao = new ManagerSql("SELECT codigo, percentual FROM PROMOCAO WHERE produto = @p0 AND filial = @p1 AND data_ini <= @p2 AND data_fim >= @p2");
         public static readonly ManagerSql GetPrecoEspecial = new ManagerSql("SELECT E.validade, Z.ZB1_DATA FROM PRECO_ESPECIAL E LEFT JOIN ZB1 Z ON Z.ZB1_NUM = @p2 WHERE E.cliente = @p0 AND E.produto = @p1");

@@ -424,7 +424,7 @@ namespace PelriTro.Produtos
             string qry = "";
 
             if (VariaCor)
-                qry += "select c.cotacao ";
+                qry += "select cp.cotacao ";
             else
                 qry += "select tbp.p502_preco ";
 
@@ -480,7 +480,7 @@ namespace PelriTro.Produtos
             string qry = "";
 
             if (VariaCor)
-                qry += "select c.cotacao ";
+                qry += "select cp.cotacao ";
             else
                 qry += "select tbp.p502_preco ";
             qry += " from " + manager.getNameTable("p504_produtoMedida", manager.storeName) + " as p,";
@@ -539,7 +539,7 @@ namespace PelriTro.Produtos
             string qry = "";
 
             if (VariaCustoCor)
-                qry += "select custoProduto = c.cotacao ";
+                qry += "select custoProduto = cp.cotacao ";
             else
                 qry += "select custoProduto = tbp.p502_preco ";
 
@@ -565,7 +565,7 @@ namespace PelriTro.Produtos
             qry += " or   (g.P503_IndPorCor = 0 ";
             qry += " and tbp.p500_codigo = '" + manager.CoresErr + "' ) ) ";
 
-            if (VariaCor)
+            if (VariaCustoCor)
             {
                 qry += " and   p.p500_codigo = '" + escapaTexto(CorProduto) + "' ";
                 qry += " and  	cp.p500_codigo = '" + escapaTexto(CorProduto) + "' ";//NECESSARIO POIS CHEGA NESTE PONTO COM S NA TBP.P500_CODIGO MESMO SENDO 01, ESTAVA DANDO ERRO 10.

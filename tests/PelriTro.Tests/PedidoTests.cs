@@ -44,6 +44,8 @@ namespace PelriTro.Tests
             Assert.Equal("60", itens.GetColumn("K7_MARGEM", 0));
 
             pedido.UpdateItem("1", 3, 50, 0);
+            pedido.UpdateItem("2", 2, 120, 10);
+            Assert.Equal("206", pedido.GetItens().GetColumn("K7_VALOR", 1));
             pedido.CancelItem("2");
             Assert.Equal(1, pedido.GetPedQtty());
             Assert.Equal("0003", new ItemPed(manager).GetNextItem());
@@ -75,18 +77,40 @@ namespace PelriTro.Tests
         {
             Manager manager = StandIns.Login("ana");
             Assert.True(manager.Pedido.OpenOrder2("B2", true));
-            Assert.True(manager.Pedido.InsertItem(Produto(manager, "7890000000017", "1"), false, true));
             Assert.True(manager.Pedido.InsertItem(Produto(manager, "7890000000017", "1"), false));
+            Assert.True(manager.Pedido.InsertItem(Produto(manager, "7890000000024", "1"), false, true));
             Assert.False(manager.Pedido.InsertItem(Produto(manager, "7890000000017", "1"), false));
-            Assert.True(manager.Pedido.InsertItem(Produto(manager, "7890000000024", "1"), true));
+            Assert.Equal("1", manager.Pedido.OrdemItens);
+            Assert.True(manager.Pedido.InsertItem(Produto(manager, "GIFT100", "1"), true));
             TableControl itens = manager.Pedido.GetItens();
-            Assert.Equal("312", itens.GetColumn("K7_NATUREZA", 0) + itens.GetColumn("K7_NATUREZA", 1) + itens.GetColumn("K7_NATUREZA", 2));
-            Item brinde = Produto(manager, "7890000000017", "1");
-            brinde.ItemItem = "1";
-            manager.Pedido.RemoveItem(brinde);
+            Assert.Equal("132", itens.GetColumn("K7_NATUREZA", 0) + itens.GetColumn("K7_NATUREZA", 1) + itens.GetColumn("K7_NATUREZA", 2));
+            Assert.Equal("3", itens.GetColumn("K7_ITEM", 2));
+            Item primeiro = Produto(manager, "7890000000017", "1");
+            primeiro.ItemItem = "1";
+            manager.Pedido.RemoveItem(primeiro);
             manager.Pedido.CancelItemBeldavo("2");
             Assert.Equal(1, manager.Pedido.GetPedQtty());
             Assert.True(manager.Pedido.CancelOrder());
+        }
+
+        [Fact]
+        public void ALaterPageSellsOnTheOpenOrder()
+        {
+            Manager primeira = StandIns.Login("ana");
+            Assert.True(primeira.Pedido.OpenOrder(""));
+            Assert.True(primeira.Pedido.InsertItem(Produto(primeira, "7890000000017", "1"), false));
+
+            Manager segunda = StandIns.Page(primeira.Context);
+            LastOrder aberto = new LastOrder(segunda);
+            Assert.True(aberto.HasOpenPed());
+            segunda.ReOpenOrder(aberto, false);
+            Assert.True(segunda.Pedido.InsertItem(Produto(segunda, "7890000000024", "1"), false));
+            TableControl itens = segunda.Pedido.GetItens();
+            Assert.Equal("2", itens.GetColumn("K7_ITEM", 1));
+            Assert.Equal("LI", itens.GetColumn("K7_STATUS", 1));
+            segunda.Pedido.UpdateTotOrder();
+            Assert.Equal("158", segunda.SqlQueryUniq("SELECT ZB1_VALOR FROM ZB1 WHERE ZB1_NUM = '" + aberto.PedNumber + "'"));
+            Assert.True(segunda.Pedido.CancelOrder());
         }
 
         [Fact]

@@ -70,6 +70,31 @@ namespace PelriTro.Tests
         }
 
         [Fact]
+        public void ColourPricedProductsTakeThePriceOfTheirColour()
+        {
+            Manager manager = StandIns.Page();
+            manager.SqlExecute("INSERT INTO p504_produtoMedida VALUES ('1006', '7890000000062', '20', 'U', 'G1006', 'CAMISA COR', 0)");
+            manager.SqlExecute("INSERT INTO p503_grupoTabPreco VALUES ('G1006', 1)");
+            manager.SqlExecute("INSERT INTO p502_tabelapreco VALUES ('01', 'G1006', '20', 90), ('CU', 'G1006', '20', 40)");
+            manager.SqlExecute("INSERT INTO p500_placaCor VALUES ('20', 120)");
+            manager.valPerCurrency = 20;
+            Item item = new Item(manager);
+            item.Produto = "1006";
+            item.CorProduto = "20";
+            item.TamProduto = "U";
+            item.VariaCor = true;
+            item.GetPrecoProd();
+            Assert.Equal(150, item.PrecoProduto);
+            item.GetPrecoProd("01");
+            Assert.Equal(150, item.PrecoProduto);
+            item.VariaCor = false;
+            item.VariaCustoCor = true;
+            item.GetCustoProd();
+            Assert.Equal(120, item.CustoProduto);
+            Assert.Equal("", manager.resultado);
+        }
+
+        [Fact]
         public void InstalmentsFollowThePaymentCondition()
         {
             Manager manager = StandIns.Login("ana");

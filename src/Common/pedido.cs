@@ -129,13 +129,8 @@ namespace PelriTro.Common
             if (dt.Rows.Count > 0 && manager.Cliente.GetColumn("A1_COD") == "")
                 manager.Cliente = new Cliente(manager.GetDataTable(ManagerSql.GetClienteLoja, new ArrayList { dt.Rows[0]["ZB1_CLIENTE"], dt.Rows[0]["ZB1_LOJA"] }));
             manager.RunNonQuery(ManagerSql.UpdateStatusPedido, new ArrayList { CodFilial, m_PedNumber, "A" });
-            m_OrdemItens = UltimoItem();
+            m_OrdemItens = (int.Parse(p_ItemPed.GetNextItem()) - 1).ToString();
             manager.Cookie.SetValue(ItemPed.PadraoNumeroPedido, m_PedNumber);
-        }
-
-        private string UltimoItem()
-        {
-            return (int.Parse(p_ItemPed.GetNextItem()) - 1).ToString();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -305,7 +300,6 @@ namespace PelriTro.Common
         public bool InsertItem(Item pItem, bool pTroca)
         {
             p_ItemPed.Item = pItem;
-            m_OrdemItens = UltimoItem();
             if (!pTroca && !validEstoque(double.Parse(pItem.QuantityItem), false))
                 return false;
             return p_ItemPed.InsertItem(pTroca);
@@ -314,7 +308,6 @@ namespace PelriTro.Common
         public bool InsertItem(Item pItem, bool pTroca, bool Brinde)
         {
             p_ItemPed.Item = pItem;
-            m_OrdemItens = UltimoItem();
             if (!pTroca && !validEstoque(double.Parse(pItem.QuantityItem), false))
                 return false;
             return p_ItemPed.InsertItem(pTroca, Brinde);
@@ -407,7 +400,6 @@ namespace PelriTro.Common
         public bool InsertItemVila(Item pItem, bool pTroca)
         {
             p_ItemPed.Item = pItem;
-            m_OrdemItens = UltimoItem();
             if (!pTroca && !validEstoqueVila((int)double.Parse(pItem.QuantityItem), false))
                 return false;
             return p_ItemPed.InsertItem(pTroca);
@@ -488,7 +480,6 @@ namespace PelriTro.Common
         public bool InsertItemGerenteValidado(Item pItem, bool gerenteValidado, bool pTroca)
         {
             p_ItemPed.Item = pItem;
-            m_OrdemItens = UltimoItem();
             return p_ItemPed.InsertItemGerenteValidado(gerenteValidado, pTroca);
         }
 

@@ -56,7 +56,7 @@ namespace PelriTro.Pedidos
             // no pedido.
                 return false;
 
-            this.manager.Pedido.OrdemItens = (int.Parse(this.manager.Pedido.OrdemItens) + 1).ToString();
+            this.manager.Pedido.OrdemItens = int.Parse(this.GetNextItem()).ToString();
 
             this.Item.FilialItem = this.manager.Pedido.CodFilial;
             this.Item.PedidoItem = this.manager.Pedido.PedNumber;

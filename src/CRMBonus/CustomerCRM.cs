@@ -153,6 +153,7 @@ namespace PelriTro.CRMBonus
             
             Stream requestStream = request.GetRequestStream();
             requestStream.Write(buffer, 0, buffer.Length);
+            requestStream.Close();
 
             HttpWebResponse response = (HttpWebResponse)request.GetResponse();
             using (Stream stream = response.GetResponseStream())
@@ -217,6 +218,7 @@ namespace PelriTro.CRMBonus
 
             Stream requestStream = request.GetRequestStream();
             requestStream.Write(buffer, 0, buffer.Length);
+            requestStream.Close();
 
             HttpWebResponse response = (HttpWebResponse)request.GetResponse();
             using (Stream stream = response.GetResponseStream())
@@ -230,9 +232,9 @@ namespace PelriTro.CRMBonus
                 xmlDoc.LoadXml(completo);
                 System.Xml.XmlNodeList elemList = xmlDoc.GetElementsByTagName("string");
                 string tokenValidation = elemList[0].InnerText;
-                // The last 11 characters of the reply are taken as the customer's CPF. A reply
-                // shorter than 11 characters throws.
-                string cpfId = tokenValidation.Substring(tokenValidation.Length - 11); //CPF DO CLIENTE
+                // The last 11 characters of the reply are taken as the customer's CPF; a shorter
+                // reply is taken whole.
+                string cpfId = tokenValidation.Substring(Math.Max(0, tokenValidation.Length - 11)); //CPF DO CLIENTE
 
                 if (tokenValidation != null)
                 {

@@ -105,25 +105,25 @@ namespace PelriTro.Common
                 this.m_NomeMatriz = conf.Rows[0]["nome_matriz"].ToString();
                 this.m_CodVendedor = conf.Rows[0]["codigo_vendedor"].ToString();
                 this.m_NomeVendedor = conf.Rows[0]["vendedor"].ToString();
-                this.m_SequenciaCliente = (conf.Rows[0]["seq_cliente"] == null) ? "1" : conf.Rows[0]["seq_cliente"].ToString();
-                this.m_TabPreco = conf.Rows[0]["tab_preco"] == null ? "" :  conf.Rows[0]["tab_preco"].ToString();
-                this.m_PegaCliente = (conf.Rows[0]["pega_cpf"] == null) ? false : (conf.Rows[0]["pega_cpf"].ToString() == "0" ? false : true);
-                this.m_PegaBoleta = (conf.Rows[0]["pega_boleta"] == null) ? false : (conf.Rows[0]["pega_boleta"].ToString() == "0" ? false : true);
-                this.m_CodOperacao = (conf.Rows[0]["cod_operacao"] == null) ? "" : conf.Rows[0]["cod_operacao"].ToString();
-                this.m_NomeOperacao = (conf.Rows[0]["nome_operacao"] == null) ? "" : conf.Rows[0]["nome_operacao"].ToString();
-                this.m_DescOperacao = (conf.Rows[0]["desconto_obs"] == null) ? 0 : Convert.ToDouble(conf.Rows[0]["desconto_obs"]);
-                this.m_DescLimite = (conf.Rows[0]["desc_limite"] == null) ? 0 : Convert.ToDouble(conf.Rows[0]["desc_limite"]);
-                this.m_DescLimiteItem = (conf.Rows[0]["desc_limite_item"] == null) ? 0 : Convert.ToDouble(conf.Rows[0]["desc_limite_item"]);
-                this.m_DescLimiteGerente = (conf.Rows[0]["desc_limite_gerente"] == null) ? 0 : Convert.ToDouble(conf.Rows[0]["desc_limite_gerente"]);
-                this.m_DescLimiteItemGerente = (conf.Rows[0]["desc_limite_item_gerente"] == null) ? 0 : Convert.ToDouble(conf.Rows[0]["desc_limite_item_gerente"]);
-                this.m_DescGoFlash = (conf.Rows[0]["desc_goflash"] == null) ? 0 : Convert.ToDouble(conf.Rows[0]["desc_goflash"]);
-                this.m_TipoDescontoOperacao = (conf.Rows[0]["tipo_desconto"] == null) ? "P" : conf.Rows[0]["tipo_desconto"].ToString();
+                this.m_SequenciaCliente = (conf.Rows[0]["seq_cliente"] == DBNull.Value) ? "1" : conf.Rows[0]["seq_cliente"].ToString();
+                this.m_TabPreco = conf.Rows[0]["tab_preco"] == DBNull.Value ? "" :  conf.Rows[0]["tab_preco"].ToString();
+                this.m_PegaCliente = (conf.Rows[0]["pega_cpf"] == DBNull.Value) ? false : (conf.Rows[0]["pega_cpf"].ToString() == "0" ? false : true);
+                this.m_PegaBoleta = (conf.Rows[0]["pega_boleta"] == DBNull.Value) ? false : (conf.Rows[0]["pega_boleta"].ToString() == "0" ? false : true);
+                this.m_CodOperacao = (conf.Rows[0]["cod_operacao"] == DBNull.Value) ? "" : conf.Rows[0]["cod_operacao"].ToString();
+                this.m_NomeOperacao = (conf.Rows[0]["nome_operacao"] == DBNull.Value) ? "" : conf.Rows[0]["nome_operacao"].ToString();
+                this.m_DescOperacao = (conf.Rows[0]["desconto_obs"] == DBNull.Value) ? 0 : Convert.ToDouble(conf.Rows[0]["desconto_obs"]);
+                this.m_DescLimite = (conf.Rows[0]["desc_limite"] == DBNull.Value) ? 0 : Convert.ToDouble(conf.Rows[0]["desc_limite"]);
+                this.m_DescLimiteItem = (conf.Rows[0]["desc_limite_item"] == DBNull.Value) ? 0 : Convert.ToDouble(conf.Rows[0]["desc_limite_item"]);
+                this.m_DescLimiteGerente = (conf.Rows[0]["desc_limite_gerente"] == DBNull.Value) ? 0 : Convert.ToDouble(conf.Rows[0]["desc_limite_gerente"]);
+                this.m_DescLimiteItemGerente = (conf.Rows[0]["desc_limite_item_gerente"] == DBNull.Value) ? 0 : Convert.ToDouble(conf.Rows[0]["desc_limite_item_gerente"]);
+                this.m_DescGoFlash = (conf.Rows[0]["desc_goflash"] == DBNull.Value) ? 0 : Convert.ToDouble(conf.Rows[0]["desc_goflash"]);
+                this.m_TipoDescontoOperacao = (conf.Rows[0]["tipo_desconto"] == DBNull.Value) ? "P" : conf.Rows[0]["tipo_desconto"].ToString();
                 this.m_UtilizaPrecoPorFilial = GetSQLParam("UTILIZA_PRECO_POR_FILIAL") == "N" ? false : true;
-                this.m_AltDesc = (conf.Rows[0]["altera_desconto_goflash"] == null) ? true : (
+                this.m_AltDesc = (conf.Rows[0]["altera_desconto_goflash"] == DBNull.Value) ? true : (
                     conf.Rows[0]["altera_desconto_goflash"].ToString() == "S" ? true : false);
-                this.m_AltPreco = (conf.Rows[0]["altera_preco_tabela"] == null) ? true : (
+                this.m_AltPreco = (conf.Rows[0]["altera_preco_tabela"] == DBNull.Value) ? true : (
                     conf.Rows[0]["altera_preco_tabela"].ToString() == "S" ? true : false);
-                this.m_AltPrecoBruto = (conf.Rows[0]["altera_preco_bruto_item"] == null) ? true : (
+                this.m_AltPrecoBruto = (conf.Rows[0]["altera_preco_bruto_item"] == DBNull.Value) ? true : (
                     conf.Rows[0]["altera_preco_bruto_item"].ToString() == "S" ? true : false);
                 this.m_IsBackOffice = GetSQLParam("GOFLASH_BACKOFFICE") == "S" ? true : false;
                 this.m_UsaCMC7 = GetSQLParam("LEITORA_CMC7") == "S" ? true : false;
@@ -142,7 +142,9 @@ namespace PelriTro.Common
                 this.m_DescontoNoItem = GetSQLParam("UTILIZA_DESCONTO_NO_ITEM") == "S" ? true : false;
                 this.m_UtilizaPrecoLiquido = GetSQLParam("UTILIZA_PRECO_LIQUIDO") == "S" ? true : false;
                 this.m_License = GetSQLParam("GOFLASH_COOKIE");
-                this.m_TipoDescontoOperacao = GetSQLParam("TIPO_DESCONTO_OPERACAO");
+                string tipoDescontoOperacao = GetSQLParam("TIPO_DESCONTO_OPERACAO");
+                if (tipoDescontoOperacao != "")
+                    this.m_TipoDescontoOperacao = tipoDescontoOperacao;
                 this.m_UtilizaGoFlash = true;
                 this.LimiteDiasConsignacao = GetSQLParam("LIMITE_DIAS_PARA_ADIAMENTO_CONSIG");
             }
@@ -175,7 +177,7 @@ namespace PelriTro.Common
         {
             List<Param> resultado = manager.ExecuteReader<Param>(ManagerSql.GetParametros, DalMapping.List);
 
-            this.m_utilizaMinimoParcelasCartao = resultado.FirstOrDefault(p => p.CodParam.Equals("UTILIZA_MINIMO_PARCELAS_CARTAO")).ValParam == "N" ? false : true;
+            this.m_utilizaMinimoParcelasCartao = resultado.FirstOrDefault(p => p.CodParam.Equals("UTILIZA_MINIMO_PARCELAS_CARTAO"))?.ValParam == "N" ? false : true;
 
 
         }

@@ -265,7 +265,7 @@ namespace PelriTro.Common
 
         public ListItem[] ListAdminCardsConfig(bool pCard, bool PaymentTerm)
         {
-            return manager.ListManager(ManagerSql.GetAdminCardsConfig, pCard = false, PaymentTerm = false);
+            return manager.ListManager(ManagerSql.GetAdminCardsConfig, pCard, PaymentTerm);
         }
 
         public ListItem[] ListOperations()

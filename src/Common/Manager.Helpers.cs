@@ -231,7 +231,7 @@ namespace PelriTro.Common
         public void validaTransacao(string name)
         {
             if (m_DataConnection.Transaction != null && m_DataConnection.Transaction.Connection == null)
-                m_DataConnection.CommitTransaction();
+                m_DataConnection.RollBackTransaction();
         }
 
         public string transName

@@ -20,17 +20,16 @@ namespace PelriTro.Common
         
         
         /// <summary>
-        /// The manager, and the item handler with it, are kept only when the ID_Store app setting
-        /// is exactly "1". For any other value, or a missing setting, manager stays null and
-        /// pManager is ignored.
+        /// Keeps the manager, and the item handler with it, whatever the ID_Store app setting.
         /// </summary>
         public Romaneio(Manager pManager)
         {
-            // ConfigurationSettings.AppSettings.Get returns null for a missing key, and null
-            // matches no case.
+            // ConfigurationSettings.AppSettings.Get returns null for a missing key, which takes
+            // the default case.
             switch(System.Configuration.ConfigurationSettings.AppSettings.Get("ID_Store"))
             {
                 case "1" :
+                default :
                     this.manager = pManager;
                     this.p_ItemPed = new ItemRomaneio(pManager);
                     break;

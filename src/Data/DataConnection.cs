@@ -143,6 +143,7 @@ namespace PelriTro.Data
             catch (Exception err)
             {
                 HttpContext.Current.Response.Write(err.Message);
+                Close();
                 return false;
             }
 
@@ -187,9 +188,8 @@ namespace PelriTro.Data
             catch (Exception err)
             {
                 err.ToString();
+                throw;
             }
-
-            return -1;
         }
 
         public virtual SqlDataReader SqlQueryReader(
@@ -238,8 +238,8 @@ namespace PelriTro.Data
                 return null;
 
             DataTable table = new DataTable();
-            table.Load(reader);
-            reader.Close();
+            using (reader)
+                table.Load(reader);
             return table;
 
         }
@@ -258,8 +258,8 @@ namespace PelriTro.Data
             if (reader == null)
                 return null;
             table = new DataTable(TableName);
-            table.Load(reader);
-            reader.Close();
+            using (reader)
+                table.Load(reader);
             if (Start > 0 || Count >= 0)
             {
                 DataTable page = table.Clone();
@@ -304,6 +304,7 @@ namespace PelriTro.Data
             {
 
                 e.ToString();
+                throw;
 
             }
 

@@ -34,6 +34,8 @@ namespace PelriTro.Tests
             Assert.Equal("GF01", config.Lisence);
             Assert.Equal("", config.GetSQLParam("PARAMETRO_INEXISTENTE"));
             Assert.Null(new Config(StandIns.Page()).CodLoja);
+            StandIns.Page().SqlExecute("INSERT INTO USUARIO (login, codigo_loja) VALUES ('rui', '02')");
+            Assert.Equal(0, StandIns.Login("rui").Terminal.DescOperacao);
         }
 
         [Fact]
@@ -55,6 +57,10 @@ namespace PelriTro.Tests
             config.UtilizaMinimoParcelasCartao = true;
             config.ValidaParam();
             Assert.False(config.UtilizaMinimoParcelasCartao);
+            StandIns.Page().SqlExecute("UPDATE ADMPARAM SET cod_param = 'SEM_MINIMO' WHERE cod_param = 'UTILIZA_MINIMO_PARCELAS_CARTAO'");
+            config.ValidaParam();
+            StandIns.Page().SqlExecute("UPDATE ADMPARAM SET cod_param = 'UTILIZA_MINIMO_PARCELAS_CARTAO' WHERE cod_param = 'SEM_MINIMO'");
+            Assert.True(config.UtilizaMinimoParcelasCartao);
             Assert.Equal("T2", config.GetTabPreco());
             config.CodLoja = "02";
             Assert.Equal("01", config.GetTabPreco());
@@ -96,7 +102,7 @@ namespace PelriTro.Tests
             Assert.Equal(3, lista.ListPayTypesConfig().Length);
             Assert.Equal(new[] { "CRT", "DIN" }, lista.ListPaymentsEnjoy().Select(i => i.Value));
             Assert.Equal(new[] { "MAS", "VIS" }, lista.ListAdminCards(true).Select(i => i.Value));
-            Assert.Equal(new[] { "ELO" }, lista.ListAdminCardsConfig(true, true).Select(i => i.Value));
+            Assert.Equal(new[] { "MAS" }, lista.ListAdminCardsConfig(true, true).Select(i => i.Value));
             Assert.Equal(new[] { "F", "M" }, lista.ListSex().Select(i => i.Value));
             Assert.Equal("AMAZONAS", lista.ListStates()[0].Text);
             Assert.Equal(new[] { "01" }, lista.ListStores().Select(i => i.Value));

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.SqlClient;
 using System.IO;
 using System.Web;
 using PelriTro.Common;
@@ -42,10 +43,10 @@ namespace PelriTro.Tests
         }
 
         [Fact]
-        public void SqlExecuteCountsRowsAndAnswersMinusOneOnFailure()
+        public void SqlExecuteCountsRowsAndThrowsOnFailure()
         {
             Assert.Equal(2, db.SqlExecute("UPDATE VENDEDOR SET atende_cliente = atende_cliente WHERE codigo_loja = '01'"));
-            Assert.Equal(-1, db.SqlExecute("UPDATE TABELA_QUE_NAO_EXISTE SET x = 1"));
+            Assert.Throws<SqlException>(() => db.SqlExecute("UPDATE TABELA_QUE_NAO_EXISTE SET x = 1"));
         }
 
         [Fact]
@@ -90,6 +91,9 @@ namespace PelriTro.Tests
             db.CommitTransaction();
             Assert.Equal("C", db.SqlQueryUniq("SELECT codigo FROM LOOKUP WHERE tabela = 'TESTE'"));
             Assert.Equal(1, db.SqlQuery("SELECT codigo FROM LOOKUP WHERE tabela = 'TESTE'").Rows.Count);
+            db.BeginTransaction("t3");
+            db.Connection.Close();
+            Assert.ThrowsAny<InvalidOperationException>(() => db.CommitTransaction());
         }
 
         [Fact]

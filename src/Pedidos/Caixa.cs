@@ -99,7 +99,7 @@ namespace PelriTro.Pedidos
             )
         {
 
-            if (m_CaixaUser == "")
+            if (string.IsNullOrEmpty(m_CaixaUser))
                 return false;
             if (m_CaixaID != "")
                 if (this.CloseCaixa() == false)
@@ -111,8 +111,6 @@ namespace PelriTro.Pedidos
             m_InitialValue = InitialValue;
             m_DateOpen = DateTime.Now.ToString("yyyyMMdd") + DateTime.Now.ToString("HH:mm:ss");
             m_DateClose = DateTime.Now.ToString("yyyyMMdd") + DateTime.Now.ToString("HH:mm:ss");
-
-            m_GetDin = InitialValue;
 
             string sqlQuery =
                 this.manager.CommandsWrite.QueryInsertCaixa(
@@ -129,7 +127,7 @@ namespace PelriTro.Pedidos
             try
             {
                 this.manager.Connection.SqlExecute(sqlQuery);
-                this.InsertItens("DIN", m_GetDin, m_GetDin);
+                this.InsertItens("DIN", m_InitialValue, m_InitialValue);
             }
             catch (Exception e)
             {
@@ -377,6 +375,7 @@ namespace PelriTro.Pedidos
                 return m_InitialValue +
                     m_GetDin +
                     m_GetChqVista +
+                    m_GetChqPrazo +
                     m_GetValeFunc +
                     m_GetCartDeb +
                     m_GetCartCredPOS +

@@ -23,6 +23,7 @@ namespace PelriTro.Pedidos
         private Manager manager;
 
         private Item m_Item = null;
+        private bool m_GerenteValidado = false;
 
         public Item Item
         {
@@ -94,11 +95,12 @@ namespace PelriTro.Pedidos
                     string[] Desc = Item.ParamCalcAproveitado.Split(PadraoDelimitadorParamDesconto.ToCharArray()[0]);
 
                     string parampromo = "";
-                    string[] strDescMaterial = Desc[2].Split('|');
+                    string[] strDescMaterial;
 
                     int paraexist = 0;
-                    for (int i = 0; i < Desc.Length; i++)
+                    for (int i = 2; i < Desc.Length; i++)
                     {
+                        strDescMaterial = Desc[i].Split('|');
                         if (strDescMaterial.Length >= 1) //Pega tabela
                         {
                             paraexist++;
@@ -311,6 +313,9 @@ namespace PelriTro.Pedidos
                     Item.StatusItem = PadraoItemPendente;
             }
 
+            if (m_GerenteValidado)
+                Item.StatusItem = PadraoItemLiberado;
+
             if (Item.Brindes == true)
                 Item.Naturezaf = "3";
             else if (Item.Troca == true)
@@ -379,8 +384,15 @@ namespace PelriTro.Pedidos
 
         internal bool InsertItemGerenteValidado(bool gerenteValidado, bool pTroca)
         {
-            Item.StatusItem = PadraoItemLiberado;
-            return this.InsertItem(pTroca);
+            m_GerenteValidado = gerenteValidado;
+            try
+            {
+                return this.InsertItem(pTroca);
+            }
+            finally
+            {
+                m_GerenteValidado = false;
+            }
         }
 
         public void CancelItem(int pItem)

@@ -45,7 +45,7 @@ namespace PelriTro.Pedidos
 					    .QueryGetPedidoDescricaoBaseZB1(
 						pPedNumber));
 
-			if (dt == null) 
+			if (dt == null || dt.Rows.Count == 0) 
 			{
 				return false;
 			}
@@ -71,8 +71,7 @@ namespace PelriTro.Pedidos
 			    || this.manager.Cookie.GetValue(PadraoNumeroPedido).ToString() == null)
 				return false;
 			
-			this.RecoverPed(this.manager.Cookie.GetValue(PadraoNumeroPedido));
-			return true;
+			return this.RecoverPed(this.manager.Cookie.GetValue(PadraoNumeroPedido));
 
         }
 

@@ -48,7 +48,7 @@ namespace PelriTro.Pgtos
 
             // Se for voucher devolucao ou EMP
             if (CodPgto.Equals(manager.paymentId28) || CodPgto.Equals(manager.paymentId61))
-                qry += ", P625_CONDPAGTO ";
+                qry += " CROSS JOIN P625_CONDPAGTO ";
 
             qry += " LEFT JOIN ";
             qry += manager.getNameTable("P620_CONDPAGTOS", "common") + " as P620";
@@ -59,24 +59,25 @@ namespace PelriTro.Pgtos
                 qry += " AND P625_COND_PAGAMENTO = P060_COND_PAGAMENTO AND P060_COND_PAGAMENTO = '" + escapaTexto(pCodPgto) + "'";
             }
 
-            IDataReader r = manager.DBGetReader(qry);
-            if (r.Read())
+            using (IDataReader r = manager.DBGetReader(qry))
             {
-                Parcels = (int)(r[0]);
-                ParcCount = 0;
-                DiscountPgto = Fatores.StrToDouble(r["p620_desconto" + manager.pRange]);
-                ValorMinimo = (double)r["P060_VLRMINPARC"];
-                ValorMaximo = (double)r["P060_VLRMAXPARC"];
+                if (r.Read())
+                {
+                    Parcels = (int)(r[0]);
+                    ParcCount = 0;
+                    DiscountPgto = Fatores.StrToDouble(r["p620_desconto" + manager.pRange]);
+                    ValorMinimo = (double)r["P060_VLRMINPARC"];
+                    ValorMaximo = (double)r["P060_VLRMAXPARC"];
+                }
+                else
+                {
+                    Parcels = 0;
+                    ParcCount = 0;
+                    DiscountPgto = 0;
+                    ValorMinimo = 0;
+                    ValorMaximo = 0;
+                }
             }
-            else
-            {
-                Parcels = 0;
-                ParcCount = 0;
-                DiscountPgto = 0;
-                ValorMinimo = 0;
-                ValorMaximo = 0;
-            }
-            r.Dispose();
             manager.clearResults();
         }
 
@@ -88,9 +89,10 @@ namespace PelriTro.Pgtos
             CurrentParcel.ParcelNum = Fatores.formataNumeros(ParcCount + 1, 2);
             CurrentParcel.Period = Fatores.mySafeInt32(manager.pOrderPeriod);
             CurrentParcel.Date = Fatores.mySafeConvDataSql(manager.pSugestDelivery);
-            CurrentParcel.Value = manager.pValorPedido - ParcTot;
+            CurrentParcel.Value = Fatores.nRound((manager.pValorPedido - ParcTot) / Math.Max(Parcels - ParcCount, 1), Fatores.RoundStyle.Currency);
 
             ParcTot = Fatores.nRound(ParcTot + CurrentParcel.Value, Fatores.RoundStyle.Currency);
+            ParcCount++;
 
             return true;
         }
@@ -108,7 +110,7 @@ namespace PelriTro.Pgtos
             string qry = "insert into " + manager.getNameTable("P610_PRTOPEDVENDA")+ "";
             qry += " values ('" + manager.refPedido + "',000,'" + escapaTexto(CodPgto) + "',";
             qry += " '" + manager.getTimeBase() + "',";
-            qry += " " + CurrentParcel.Value + " )";
+            qry += " " + CurrentParcel.Value.ToString(System.Globalization.CultureInfo.InvariantCulture) + " )";
             qry = manager.converteQry(qry);
             command = manager.GetCommand(qry, manager.getConnectionName(), manager.transName);
             manager.ExecuteCommand(command);
@@ -118,7 +120,7 @@ namespace PelriTro.Pgtos
 
         public bool ValidTittle()
         {
-            if (CurrentParcel.CodCmc7.Length == 0)
+            if (string.IsNullOrEmpty(CurrentParcel.CodCmc7))
             {
                 manager.resultado = "ERR";
                 manager.mensagemErro = "15";

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using PelriTro.Common;
 using PelriTro.Data;
 using PelriTro.Pedidos;
@@ -64,6 +65,9 @@ namespace PelriTro.Tests
             Assert.True(pedido.CloseOrder());
             Assert.False(pedido.OpenedPed);
             Assert.False(new LastOrder(StandIns.Page(manager.Context)).HasOpenPed());
+            Manager outra = StandIns.Page();
+            outra.Cookie.SetValue(ItemPed.PadraoNumeroPedido, "99999999");
+            Assert.False(new LastOrder(outra).HasOpenPed());
             TableControl fechado = manager.SqlQuery("SELECT * FROM ZB1 WHERE ZB1_NUM = '" + numero + "'");
             Assert.Equal("F", fechado.GetColumn("ZB1_STATUS"));
             Assert.Equal("150", fechado.GetColumn("ZB1_VALOR"));
@@ -111,6 +115,34 @@ namespace PelriTro.Tests
             segunda.Pedido.UpdateTotOrder();
             Assert.Equal("158", segunda.SqlQueryUniq("SELECT ZB1_VALOR FROM ZB1 WHERE ZB1_NUM = '" + aberto.PedNumber + "'"));
             Assert.True(segunda.Pedido.CancelOrder());
+        }
+
+        [Fact]
+        public void TheScreensPromotionAndAManagersApprovalReachTheItem()
+        {
+            Manager manager = StandIns.Login("ana");
+            Assert.True(manager.Pedido.OpenOrder("B8"));
+            manager.Session[ItemPed.PadraoSessaoAction] = "I";
+            Item item = Produto(manager, "7890000000024", "1");
+            item.DescPromoItem = "0.95";
+            item.ItemAproveitado = item.Produto;
+            item.ParamCalcAproveitado = "X_Y_M1|0|1|0|0";
+            File.Delete(Path.Combine(StandIns.Dir, "PelriTro.log"));
+            Assert.True(manager.Pedido.InsertItem(item, false));
+            string log = File.ReadAllText(Path.Combine(StandIns.Dir, "PelriTro.log"));
+            Assert.Contains(") XY_M1_120_1_", log);
+            Assert.DoesNotContain("__XY", log);
+
+            Item abaixo = Produto(manager, "7890000000017", "1");
+            abaixo.PrecoItem = "40";
+            Assert.True(manager.Pedido.InsertItem(abaixo, false));
+            Item aprovado = Produto(manager, "7890000000017", "1");
+            aprovado.PrecoItem = "30";
+            Assert.True(manager.Pedido.InsertItemGerenteValidado(aprovado, true, false));
+            TableControl itens = manager.Pedido.GetItens();
+            Assert.Equal("PE", itens.GetColumn("K7_STATUS", 1));
+            Assert.Equal("LI", itens.GetColumn("K7_STATUS", 2));
+            Assert.True(manager.Pedido.CancelOrder());
         }
 
         [Fact]

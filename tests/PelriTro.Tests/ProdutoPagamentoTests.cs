@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Threading;
 using PelriTro.Common;
 using PelriTro.Pedidos;
 using PelriTro.Pgtos;
@@ -131,6 +133,27 @@ namespace PelriTro.Tests
             Assert.Equal(-95, pagamento.CurrentParcel.Value);
             pagamento.CleanPayments();
             Assert.Null(pagamento.CurrentParcel);
+
+            pagamento.SetParcels("003");
+            CultureInfo cultura = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("pt-BR");
+            manager.Connection.BeginTransaction("PAGAMENTO");
+            try
+            {
+                foreach (string parcela in new[] { "01", "02", "03" })
+                {
+                    Assert.True(pagamento.NextParcel());
+                    Assert.Equal(parcela, pagamento.CurrentParcel.ParcelNum);
+                    Assert.True(pagamento.InsertParcela());
+                }
+            }
+            finally
+            {
+                manager.Connection.CommitTransaction();
+                Thread.CurrentThread.CurrentCulture = cultura;
+            }
+            Assert.Equal(31.66, pagamento.CurrentParcel.Value);
+            Assert.Equal(95, manager.Caixa.TotCartCredPOS, 2);
             Assert.True(manager.Pedido.CancelOrder());
         }
 
@@ -144,6 +167,8 @@ namespace PelriTro.Tests
             Assert.False(pagamento.IsTypeCard);
             Assert.False(pagamento.ValidTittle());
             Assert.Equal("15", manager.mensagemErro);
+            pagamento.CurrentParcel.CodCmc7 = null;
+            Assert.False(pagamento.ValidTittle());
             pagamento.CurrentParcel.CodCmc7 = "<00100019<0180000065>100000000072:";
             Assert.True(pagamento.ValidTittle());
             pagamento.CurrentParcel.Type = Manager.charParcCard;
@@ -172,7 +197,7 @@ namespace PelriTro.Tests
             Assert.Equal("100", manager.SqlQueryUniq("SELECT CXIVALOR FROM CAIXAITENS WHERE CXID = 51 AND CXITIPO = 'DIN'"));
 
             Assert.True(caixa.CloseCaixa());
-            Assert.Equal("200", manager.SqlQueryUniq("SELECT CXVALDIN FROM CAIXA WHERE CXID = 51"));
+            Assert.Equal("100", manager.SqlQueryUniq("SELECT CXVALDIN FROM CAIXA WHERE CXID = 51"));
             caixa.ClearCaixa();
             Assert.False(caixa.CaixaIsOpen);
             Assert.False(caixa.ReOpenCaixa());

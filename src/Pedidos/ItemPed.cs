@@ -95,12 +95,11 @@ namespace PelriTro.Pedidos
                     string[] Desc = Item.ParamCalcAproveitado.Split(PadraoDelimitadorParamDesconto.ToCharArray()[0]);
 
                     string parampromo = "";
-                    string[] strDescMaterial;
 
                     int paraexist = 0;
                     for (int i = 2; i < Desc.Length; i++)
                     {
-                        strDescMaterial = Desc[i].Split('|');
+                        string[] strDescMaterial = Desc[i].Split('|');
                         if (strDescMaterial.Length >= 1) //Pega tabela
                         {
                             paraexist++;

@@ -165,7 +165,7 @@ namespace PelriTro.Pedidos
             // no pedido novamenteem caso de promoções.
                 return false;
 
-            Item.StatusItem = "PE";
+            Item.StatusItem = PadraoItemPendente;
             Item.DateItem = DateTime.Now.ToString("yyyyMMdd");
             Item.HourItem = DateTime.Now.ToString("HH:mm:ss");
             double DescFat = double.Parse("0,0");

@@ -21,10 +21,10 @@ namespace PelriTro.Common
             HttpCookie myCookie = new HttpCookie("PelriTro");
             ConfiguracaoModel conf = JSonHelper.CookieGetConfig(pUser);
             myCookie.Value = pUser;
-            myCookie["IdVendedor"] = (conf.IdVendedor != null) ? conf.IdVendedor.ToString() : "";
-            myCookie["Vendedor"] = (conf.NomeVendedor != null) ? conf.NomeVendedor.ToString() : "";
-            myCookie["LojaId"] = (conf.LojaId != null) ? conf.LojaId.ToString() : "";
-            myCookie["Loja"] = (conf.NomeLoja != null) ? conf.NomeLoja.ToString() : "";
+            myCookie["IdVendedor"] = (conf.IdVendedor != null) ? conf.IdVendedor : "";
+            myCookie["Vendedor"] = (conf.NomeVendedor != null) ? conf.NomeVendedor : "";
+            myCookie["LojaId"] = (conf.LojaId != null) ? conf.LojaId : "";
+            myCookie["Loja"] = (conf.NomeLoja != null) ? conf.NomeLoja : "";
             myCookie["Email"] = conf.Email;
 
             pContext.Response.SetCookie(myCookie);

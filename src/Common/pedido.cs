@@ -365,7 +365,7 @@ namespace PelriTro.Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool validEstoque(int Qtde, bool ExcludeCurrentOrder, bool integraNaLoja)
         {
-            return !integraNaLoja || validEstoque((double)Qtde, ExcludeCurrentOrder);
+            return !integraNaLoja || validEstoque(Qtde, ExcludeCurrentOrder);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

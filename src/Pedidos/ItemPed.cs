@@ -399,7 +399,7 @@ namespace PelriTro.Pedidos
 
             SqlCommand cmdUpdateValue = new SqlCommand();
 
-            cmdUpdateValue.Connection = (SqlConnection)this.manager.Connection.Connection;
+            cmdUpdateValue.Connection = this.manager.Connection.Connection;
             cmdUpdateValue.CommandText = PadraoComandoItemExclusao;
             cmdUpdateValue.CommandType = CommandType.StoredProcedure;
 

@@ -67,8 +67,8 @@ namespace PelriTro.Pedidos
         public bool HasOpenPed()
 		{
 
-            if (this.manager.Cookie.GetValue(PadraoNumeroPedido).ToString() == ""
-			    || this.manager.Cookie.GetValue(PadraoNumeroPedido).ToString() == null)
+            if (this.manager.Cookie.GetValue(PadraoNumeroPedido) == ""
+			    || this.manager.Cookie.GetValue(PadraoNumeroPedido) == null)
 				return false;
 			
 			return this.RecoverPed(this.manager.Cookie.GetValue(PadraoNumeroPedido));

@@ -107,7 +107,7 @@ namespace PelriTro.Pgtos
             if (CurrentParcel.Date == DateTime.MinValue)
                 throw new Exception();
 
-            string qry = "insert into " + manager.getNameTable("P610_PRTOPEDVENDA")+ "";
+            string qry = "insert into " + manager.getNameTable("P610_PRTOPEDVENDA");
             qry += " values ('" + manager.refPedido + "',000,'" + escapaTexto(CodPgto) + "',";
             qry += " '" + manager.getTimeBase() + "',";
             qry += " " + CurrentParcel.Value.ToString(System.Globalization.CultureInfo.InvariantCulture) + " )";

@@ -102,7 +102,6 @@ namespace PelriTro.CRMBonus
             HttpWebResponse response = (HttpWebResponse)request.GetResponse();
             using (Stream stream = response.GetResponseStream())
             {
-                StreamReader reader = new StreamReader(stream, Encoding.GetEncoding("UTF-8"));
                 CustomerCRM.Authentication(request, this);
                 // Relies on Authentication having set CRMInicio, which it does only for the
                 // statuses inicio and erro.
@@ -122,11 +121,8 @@ namespace PelriTro.CRMBonus
         {
             // Posts to the store's local integration service (LocalServiceHost setting).
             string url = ConfigurationManager.AppSettings["LocalServiceHost"] + "/V_WSG_baseAison.asmx/ConsultaCPFTelefoneCadBoostCRM";
-            DocTransClass doc = new DocTransClass();
             Pedido pedidoMonta = new Pedido(manager);
-            // The document is built from the current order, replacing the empty instance created
-            // above.
-            doc = pedidoMonta.GetDocTransClassReadOnly(pMontaDoc: true);
+            DocTransClass doc = pedidoMonta.GetDocTransClassReadOnly(pMontaDoc: true);
             CryptEnvelope crypt = new CryptEnvelope(editor: manager.Session["Editor"].ToString(),
                         account: manager.Session["Account"].ToString(),
                         password: manager.Session["Codigo_Criptografico"].ToString(),
@@ -139,8 +135,7 @@ namespace PelriTro.CRMBonus
             doc.TELEVENDEDOR = customerCRM.Celular.ToCharArray().All(Char.IsNumber) == false ? crypt.DecryptText(customerCRM.Celular) : customerCRM.Celular;
             doc.CODCONFAZ = pedido.Primeironumerodisponivel;
             doc.EMPRESA = "2";
-            string dataEnvelope = doc.SaveToXmlWithSignature();
-            string envelope = dataEnvelope;
+            string envelope = doc.SaveToXmlWithSignature();
             // ContentLength must be the UTF-8 byte count, not the character count. For example,
             // "é" is one character but two bytes.
             byte[] buffer = System.Text.Encoding.UTF8.GetBytes(envelope);
@@ -194,9 +189,8 @@ namespace PelriTro.CRMBonus
         public static PelriTro.Data.PadraoCRMBonus ConsultaCRMBonus(PelriTro.Data.PadraoCRMBonus padraoCRMBonus ,Pedido pedido, Manager manager)
         {
             string url = ConfigurationManager.AppSettings["LocalServiceHost"] + "/V_WSG_baseAison.asmx/AssociacaoCRMBoostPost";
-            DocTransClass doc = new DocTransClass();
             Pedido pedidoMonta = new Pedido(manager);
-            doc = pedidoMonta.GetDocTransClassReadOnly(pMontaDoc: true);
+            DocTransClass doc = pedidoMonta.GetDocTransClassReadOnly(pMontaDoc: true);
             CryptEnvelope crypt = new CryptEnvelope(editor: manager.Session["Editor"].ToString(),
                         account: manager.Session["Account"].ToString(),
                         password: manager.Session["Codigo_Criptografico"].ToString(),
@@ -206,8 +200,7 @@ namespace PelriTro.CRMBonus
             doc.TOKEN = padraoCRMBonus.Authorization;
             doc.EMPRESA = "1";
             doc.AUTORIZACAO = padraoCRMBonus.Cod_autorizacao;
-            string dataEnvelope = doc.SaveToXmlWithSignature();
-            string envelope = dataEnvelope;
+            string envelope = doc.SaveToXmlWithSignature();
             byte[] buffer = System.Text.Encoding.UTF8.GetBytes(envelope);
 
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
@@ -287,7 +280,7 @@ namespace PelriTro.CRMBonus
                                 padraoCRMBonus.CRMBonusValidated = false;
                             }
                         }
-                        catch (Exception ex2)
+                        catch (Exception)
                         {
                                 // Any failure while parsing the details reports a generic internal
                                 // error. CRMBonusValidated keeps whatever value it had before.
@@ -447,7 +440,6 @@ namespace PelriTro.CRMBonus
             HttpWebResponse response = (HttpWebResponse)request.GetResponse();
             using (Stream stream = response.GetResponseStream())
             {
-                StreamReader reader = new StreamReader(stream, Encoding.GetEncoding("UTF-8"));
                 CustomerCRM.Authentication(request, customerCRM);
                 token = customerCRM.Authotization;
                 customerCRM.Authotization = null;

@@ -16,7 +16,7 @@ namespace PelriTro.Common
         private string m_RomaneioNumber;
         private string m_FilialOrigem;
         private string m_FilialDestino;
-        private ItemRomaneio p_ItemPed;
+        private ItemRomaneio m_ItemRomaneio;
         
         
         /// <summary>
@@ -31,7 +31,7 @@ namespace PelriTro.Common
                 case "1" :
                 default :
                     this.manager = pManager;
-                    this.p_ItemPed = new ItemRomaneio(pManager);
+                    this.m_ItemRomaneio = new ItemRomaneio(pManager);
                     break;
             }
         }
@@ -97,32 +97,32 @@ namespace PelriTro.Common
 
         public bool InsertItem(Item pItem, int qtde)
         {
-            p_ItemPed.Item = pItem;
-            return p_ItemPed.InsertItem(qtde);
+            m_ItemRomaneio.Item = pItem;
+            return m_ItemRomaneio.InsertItem(qtde);
         }
 
         
         
         public bool InsertItemEntrada(Item pItem, int qtde)
         {
-            p_ItemPed.Item = pItem;
-            return p_ItemPed.InsertItemEntrada(qtde);
+            m_ItemRomaneio.Item = pItem;
+            return m_ItemRomaneio.InsertItemEntrada(qtde);
         }
 
         
         
         public void RemoveItem(Item pItem)
         {
-            p_ItemPed.Item = pItem;
-            p_ItemPed.RemoveItem();
+            m_ItemRomaneio.Item = pItem;
+            m_ItemRomaneio.RemoveItem();
         }
 
 
 
         public void CancelItem(string pItem)
         {
-            p_ItemPed.Item = GetProd(pItem);
-            p_ItemPed.CancelItem(int.Parse(pItem));
+            m_ItemRomaneio.Item = GetProd(pItem);
+            m_ItemRomaneio.CancelItem(int.Parse(pItem));
         }
 
 

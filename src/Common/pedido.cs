@@ -16,7 +16,7 @@ namespace PelriTro.Common
         string m_PedNumber;
         string m_IdSaler;
         int m_PesquisaEstoqueLoja;
-        private ItemPed p_ItemPed;
+        private ItemPed m_ItemPed;
         private string m_OrdemItens = "0";
         private string m_CodCli = "";
         private string m_TipoOperaPed = "";
@@ -29,7 +29,7 @@ namespace PelriTro.Common
         public Pedido(Manager pManager)
         {
             manager = pManager;
-            p_ItemPed = new ItemPed(pManager);
+            m_ItemPed = new ItemPed(pManager);
             m_PedNumber = "";
         }
 
@@ -129,7 +129,7 @@ namespace PelriTro.Common
             if (dt.Rows.Count > 0 && manager.Cliente.GetColumn("A1_COD") == "")
                 manager.Cliente = new Cliente(manager.GetDataTable(ManagerSql.GetClienteLoja, new ArrayList { dt.Rows[0]["ZB1_CLIENTE"], dt.Rows[0]["ZB1_LOJA"] }));
             manager.RunNonQuery(ManagerSql.UpdateStatusPedido, new ArrayList { CodFilial, m_PedNumber, "A" });
-            m_OrdemItens = (int.Parse(p_ItemPed.GetNextItem()) - 1).ToString();
+            m_OrdemItens = (int.Parse(m_ItemPed.GetNextItem()) - 1).ToString();
             manager.Cookie.SetValue(ItemPed.PadraoNumeroPedido, m_PedNumber);
         }
 
@@ -299,33 +299,33 @@ namespace PelriTro.Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool InsertItem(Item pItem, bool pTroca)
         {
-            p_ItemPed.Item = pItem;
+            m_ItemPed.Item = pItem;
             if (!pTroca && !validEstoque(double.Parse(pItem.QuantityItem), false))
                 return false;
-            return p_ItemPed.InsertItem(pTroca);
+            return m_ItemPed.InsertItem(pTroca);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool InsertItem(Item pItem, bool pTroca, bool Brinde)
         {
-            p_ItemPed.Item = pItem;
+            m_ItemPed.Item = pItem;
             if (!pTroca && !validEstoque(double.Parse(pItem.QuantityItem), false))
                 return false;
-            return p_ItemPed.InsertItem(pTroca, Brinde);
+            return m_ItemPed.InsertItem(pTroca, Brinde);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void RemoveItem(Item pItem)
         {
             m_SeqItem = pItem.ItemItem;
-            p_ItemPed.RemoveItem();
+            m_ItemPed.RemoveItem();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void UpdateItem(string pItem, double pQtde, double pPrice, double pDiscountItem)
         {
-            p_ItemPed.Item = GetProd(pItem);
-            if (p_ItemPed.Item != null && validEstoque(pQtde, true))
-                p_ItemPed.UpdateItem(int.Parse(pItem), pQtde, pPrice, pDiscountItem);
+            m_ItemPed.Item = GetProd(pItem);
+            if (m_ItemPed.Item != null && validEstoque(pQtde, true))
+                m_ItemPed.UpdateItem(int.Parse(pItem), pQtde, pPrice, pDiscountItem);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void validPedidoEstoque(string pedNumber, bool checkStockInOrders, bool ExcludeCurrentOrder)
@@ -352,7 +352,7 @@ namespace PelriTro.Common
         {
             if (manager.Terminal.GetSQLParam("BLOQUEIA_ESTOQUE") == "N")
                 return true;
-            Item item = p_ItemPed.Item;
+            Item item = m_ItemPed.Item;
             double disponivel = QtdeEstoqueLoja(CodFilial, item.Produto, item.CorProduto, item.TamProduto) -
                 Reservado(item.Produto, item.CorProduto, item.TamProduto, ExcludeCurrentOrder ? m_PedNumber : "");
             if (Qtde <= disponivel)
@@ -371,13 +371,13 @@ namespace PelriTro.Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void CancelItem(string pItem)
         {
-            p_ItemPed.CancelItem(int.Parse(pItem));
+            m_ItemPed.CancelItem(int.Parse(pItem));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void CancelItemBeldavo(string pItem)
         {
-            p_ItemPed.CancelItemGrippon(int.Parse(pItem));
+            m_ItemPed.CancelItemGrippon(int.Parse(pItem));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -399,18 +399,18 @@ namespace PelriTro.Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool InsertItemVila(Item pItem, bool pTroca)
         {
-            p_ItemPed.Item = pItem;
+            m_ItemPed.Item = pItem;
             if (!pTroca && !validEstoqueVila((int)double.Parse(pItem.QuantityItem), false))
                 return false;
-            return p_ItemPed.InsertItem(pTroca);
+            return m_ItemPed.InsertItem(pTroca);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void UpdateItemVila(string pItem, int pQtde, double pPrice, double pDiscountItem)
         {
-            p_ItemPed.Item = GetProd(pItem);
-            if (p_ItemPed.Item != null && validEstoqueVila(pQtde, true))
-                p_ItemPed.UpdateItem(int.Parse(pItem), pQtde, pPrice, pDiscountItem);
+            m_ItemPed.Item = GetProd(pItem);
+            if (m_ItemPed.Item != null && validEstoqueVila(pQtde, true))
+                m_ItemPed.UpdateItem(int.Parse(pItem), pQtde, pPrice, pDiscountItem);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -479,8 +479,8 @@ namespace PelriTro.Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool InsertItemGerenteValidado(Item pItem, bool gerenteValidado, bool pTroca)
         {
-            p_ItemPed.Item = pItem;
-            return p_ItemPed.InsertItemGerenteValidado(gerenteValidado, pTroca);
+            m_ItemPed.Item = pItem;
+            return m_ItemPed.InsertItemGerenteValidado(gerenteValidado, pTroca);
         }
 
         /// <summary>

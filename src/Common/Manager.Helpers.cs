@@ -283,7 +283,7 @@ namespace PelriTro.Common
 
         public IDataReader GetReader(ManagerSql query, ArrayList args)
         {
-            return GetReader(m_DataConnection.Command(query.Text, query.Args(args).ToArray()));
+            return GetReader(Bind(query, args));
         }
 
         public IDataReader DBGetReader(string sql)
@@ -298,7 +298,7 @@ namespace PelriTro.Common
 
         public DataTable GetDataTable(ManagerSql query, ArrayList args)
         {
-            return m_DataConnection.SqlQuery(m_DataConnection.Command(query.Text, query.Args(args).ToArray()));
+            return m_DataConnection.SqlQuery(Bind(query, args));
         }
 
         public int RunNonQuery(string sql)
@@ -308,7 +308,12 @@ namespace PelriTro.Common
 
         public int RunNonQuery(ManagerSql query, ArrayList args)
         {
-            return RunNonQuery(m_DataConnection.Command(query.Text, query.Args(args).ToArray()));
+            return RunNonQuery(Bind(query, args));
+        }
+
+        private string Bind(ManagerSql query, ArrayList args)
+        {
+            return m_DataConnection.Command(query.Text, query.Args(args).ToArray());
         }
 
         public string GetValue(ManagerSql query, string param, string column)

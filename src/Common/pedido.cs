@@ -299,10 +299,7 @@ namespace PelriTro.Common
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool InsertItem(Item pItem, bool pTroca)
         {
-            m_ItemPed.Item = pItem;
-            if (!pTroca && !validEstoque(double.Parse(pItem.QuantityItem), false))
-                return false;
-            return m_ItemPed.InsertItem(pTroca);
+            return InsertItem(pItem, pTroca, false);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool InsertItem(Item pItem, bool pTroca, bool Brinde)
